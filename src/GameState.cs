@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// GameState representation
+/// </summary>
+public class GameState : BaseState
+{
+
+}
