@@ -2,7 +2,7 @@ public static class ApplicationGlobals {
 	
 	public const string ApplicationVersion = "1.0.0";
 	public static bool DevMode = false;
-	public static JetsLogVerbose DebugVerbose = JetsLogVerbose.errorsAndExceptions;
+	public static DebugVerbose DebugVerbose = DebugVerbose.errorsAndExceptions;
 	public static bool UseRemoteGlobalGameplaySettings = true;
 
 	public static class BetaInfo {

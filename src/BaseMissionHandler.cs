@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using Jets.Common;
-using Jets.Common.MathLib;
-using ProBuilder2.Common;
 
 /// <summary>
 /// Runs a mission in two phases, an optional intro cutscene and then gameplay, each driven from

@@ -1,4 +1,3 @@
-using Helpers;
 
 /// <summary>
 /// Holds setup menu choices, a lock flag and a mission type.

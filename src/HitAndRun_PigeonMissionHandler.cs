@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Linq;
 using System;
 using System.Collections.Generic;
-using JetsTextVariables;
 using DG.Tweening;
  
 

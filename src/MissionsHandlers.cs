@@ -1,4 +1,3 @@
-using PackageSystem;
 using System.Collections;
 using Object = UnityEngine.Object;
 using UnityEngine;

@@ -1,8 +1,5 @@
 using UnityEngine;
-using AssetBundles;
 using BackendCommunication;
-using UI;
-using Belravo.Utilities;
 
 /// <summary>
 /// Shows the server status popup when the backend reports an invalid version state, and switches

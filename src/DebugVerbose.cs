@@ -1,0 +1,7 @@
+public enum DebugVerbose
+{
+    Full,
+    WarningAndErrors,
+    errorsAndExceptions,
+    None
+}

@@ -1,0 +1,4 @@
+public interface IGuiStateAware
+{
+    void OnGuiStateVisibilityChange(GuiState state, bool visible);
+}

@@ -1,0 +1,7 @@
+public interface ITransitionAware
+{
+    void BeforeEnterTransition();
+    void AfterEnterTransition();
+    void BeforeLeaveTransition();
+    void AfterLeaveTransition();
+}

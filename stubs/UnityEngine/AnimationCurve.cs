@@ -1,0 +1,15 @@
+// Stand-in for Unity's UnityEngine.AnimationCurve (the engine is not available here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public class AnimationCurve
+    {
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for Unity's UnityEngine.Event (the engine is not available here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public class Event
+    {
+        public static Event current { get; set; }
+        public EventType type { get; set; }
+    }
+}

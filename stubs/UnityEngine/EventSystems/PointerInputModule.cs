@@ -1,0 +1,15 @@
+// Stand-in for Unity's UnityEngine.EventSystems.PointerInputModule (the engine is not available here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.EventSystems
+{
+    public class PointerInputModule : BaseInputModule
+    {
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Unity's UnityEngine.RuntimePlatform (the engine is not available here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { Android, OSXEditor, WindowsPlayer }
+}

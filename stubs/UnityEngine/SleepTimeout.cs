@@ -1,0 +1,17 @@
+// Stand-in for Unity's UnityEngine.SleepTimeout (the engine is not available here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public class SleepTimeout
+    {
+        public static int NeverSleep;
+        public static int SystemSetting;
+    }
+}

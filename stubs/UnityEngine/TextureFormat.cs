@@ -1,0 +1,13 @@
+// Stand-in for Unity's UnityEngine.TextureFormat (the engine is not available here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public enum TextureFormat { ARGB32, RGB24 }
+}

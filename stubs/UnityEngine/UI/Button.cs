@@ -1,0 +1,19 @@
+// Stand-in for Unity's UnityEngine.UI.Button (the engine is not available here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Button : Selectable
+    {
+        public Button.ButtonClickedEvent onClick { get; set; }
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for Unity's UnityEngine.UI.Graphic (the engine is not available here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        public Color color { get; set; }
+        public Material material { get; set; }
+        public RectTransform rectTransform { get; set; }
+    }
+}
