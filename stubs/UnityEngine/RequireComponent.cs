@@ -9,6 +9,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : System.Attribute
     {
         public RequireComponent(Type requiredComponent) { }
