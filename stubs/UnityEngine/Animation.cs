@@ -141,11 +141,12 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
-        // Given by a prefab; the first is the default clip.
-        [SerializeField] AnimationClip[] clips = null;
+        // Given by a prefab: clip names with their lengths in seconds, e.g. "clips": {"TransitionIn": 0.5}.
+        [SerializeField] Dictionary<string, float> clips = null;
         [NonSerialized] List<AnimationState> states;
         [NonSerialized] List<AnimationState> queue;
 
+        // Kept only: nothing plays by itself.
         public bool playAutomatically { get; set; } = true;
 
         List<AnimationState> States
@@ -156,20 +157,12 @@ namespace UnityEngine
                 {
                     states = new List<AnimationState>();
                     queue = new List<AnimationState>();
-                    foreach (AnimationClip clip in clips ?? new AnimationClip[0])
+                    foreach (KeyValuePair<string, float> clip in clips ?? new Dictionary<string, float>())
                     {
-                        AddClip(clip, clip.name);
+                        AddClip(new AnimationClip { name = clip.Key, length = clip.Value }, clip.Key);
                     }
                 }
                 return states;
-            }
-        }
-
-        void Start()
-        {
-            if (playAutomatically && clips != null && clips.Length > 0)
-            {
-                Play(clips[0].name);
             }
         }
 
