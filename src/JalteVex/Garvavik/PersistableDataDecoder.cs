@@ -379,6 +379,7 @@ namespace JalteVex.Garvavik
 
             if(enumObject != null)
                 PersistEnvironment.RevertFromTable(ref enumObject);
+            packageInfo.decodedCollections.Add(instanceID, enumObject);
 
             return enumObject;
         }
