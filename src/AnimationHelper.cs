@@ -10,7 +10,7 @@ public static class AnimationHelper
 	/// <summary>
 	/// A convenience method to play an animation that contains the given partial name in its key.
 	/// </summary>
-	public static void PlayAnimationByPartialName(Animation animation, string partialName, float speed = 1.0f,
+	public static void PlayAnimationByPartialName(this Animation animation, string partialName, float speed = 1.0f,
 		 PlayMode playMode = PlayMode.StopSameLayer)
 	{
 		string fullName = FindAnimationClipNameByPartialName(animation, partialName);

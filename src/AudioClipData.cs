@@ -118,7 +118,7 @@ public class AudioClipData : AudioContainer
     /// A speed of zero or less stops at once. Otherwise the clip fades to zero and then destroys
     /// itself; for example, speed 2 from volume 1 takes half a second.
     /// </summary>
-    public void Stop(float fadeOutSpeed)
+    public void Stop(float fadeOutSpeed = 0f)
     {
         if (fadeOutSpeed <= 0f)
         {

@@ -133,7 +133,7 @@ public abstract class AudioContainer
         return false;
     }
 
-    public void ApplyLowPassFilter(float cutoffFrequency, float lowpassResonaceQ)
+    public void ApplyLowPassFilter(float cutoffFrequency, float lowpassResonaceQ = 1f)
     {
         Dictionary<string, float> VALUES = new Dictionary<string, float>();
         VALUES.Add("cutoffFrequency", cutoffFrequency);

@@ -29,12 +29,12 @@ public static class DictionaryHelper
 		
 		for (int i = 0; i < data.Count; i++)
 		{
-			var key = data.GetItem(0).ToString();
+			var key = data[0].ToString();
 			//First row is empty
 			if (string.IsNullOrEmpty(key))
 				continue;
 			
-			var text = data.GetItem(langColumn).ToString();
+			var text = data[langColumn].ToString();
 
 			Jets.Log(key + " " + text);
 			

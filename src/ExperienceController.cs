@@ -117,7 +117,7 @@ public class ExperienceController
         ExperienceData.Clear();
         for (int i = 0; i < jArray.Count; i++)
         {
-            JObject jMission = (JObject)jArray.GetItem(i);
+            JObject jMission = (JObject)jArray[i];
             MissionData data = new MissionData();
             // currentXP is created first because ParseScores writes into it.
             data.currentXP = new ExperienceData();
@@ -166,7 +166,7 @@ public class ExperienceController
             {
                
                 int newWingId = 0;
-                string wingId = jRewards.GetItem(i).ToString();
+                string wingId = jRewards[i].ToString();
                 if(int.TryParse(wingId, out newWingId))
                 {
                     rewardIds.Add(newWingId);

@@ -26,7 +26,7 @@ public class FeedbackPopup : BasePopup
 	//------------------------------------------
 	// Generic BasePopup interface
 	//------------------------------------------
-	public static FeedbackPopup Open(bool showInfo, ClickedDelegate forceCloseDelegate = null)
+	public static FeedbackPopup Open(bool showInfo = false, ClickedDelegate forceCloseDelegate = null)
 	{
 		CreateNewPopup(popupIndentifier);
 

@@ -390,11 +390,11 @@ public class FlightFlowHandler : MonoBehaviour, IStateAware
 		}
 	}
 
-    void OnRewardClaimed(int stamps, int wings)
+    void OnRewardClaimed(int wings, int stamps)
     {
         if (parent != null)
         {
-            parent.UpdateCurrencyBar(stamps, wings);
+            parent.UpdateCurrencyBar(wings, stamps);
         }
     }
 }

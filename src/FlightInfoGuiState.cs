@@ -125,8 +125,8 @@ public partial class FlightInfoGuiState : GuiState
 
 		// The two fixed bases plus the flight id give each flight its own pair of notification
 		// ids.
-		int idForInitialNotification = LocalNotificationHelper.initialData + currentData.id;
-		int idForReminderNotification = LocalNotificationHelper.reminderData + currentData.id;
+		string idForInitialNotification = LocalNotificationHelper.initialData + currentData.id;
+		string idForReminderNotification = LocalNotificationHelper.reminderData + currentData.id;
 
 		DictionaryManager dictionary = DictionaryManager.Instance;
 		notificationManager.SendNotification(initialDate, dictionary.GetDynamicText("FlightNotification_Initial_Title", new string[] { "destination", currentData.destinationFull }),

@@ -84,14 +84,14 @@ public class FriendSelectGuiState : GuiState {
         if(communicator.IsLoggedIn) {
             // Create a message popup to view a message that we are fetching the friends.
             if (((string)StateData) == ChallengeMode) {
-                ChoicePopup.OpenMessagePopup("PopupFriendsTitle", "PopupFriendsWaitFriends", progress: true);
+                ChoicePopup.OpenMessagePopup("PopupFriendsTitle", "PopupFriendsWaitFriends", showLoadIndicator: true);
                 userDataManager.GetFriendsFromGigya(OnFriendsReceived);
 
                 
                 headerLabel.text = DictionaryManager.Instance.GetText("SelectFriendMenuHeader");
             }
             else {
-                ChoicePopup.OpenMessagePopup("PopupFriendsTitle", "PopupFriendsWaitChallenges", progress: true);
+                ChoicePopup.OpenMessagePopup("PopupFriendsTitle", "PopupFriendsWaitChallenges", showLoadIndicator: true);
                 userDataManager.GetFriendsFromGigya(OnFriendsReceived);
 
                 headerLabel.text = DictionaryManager.Instance.GetText("SelectChallengeMenuHeader");
@@ -484,7 +484,7 @@ public class FriendSelectGuiState : GuiState {
                 // Take them to game mode selection.
                 choices.isChallenger = true;
                 choices.opponentGigyaID = helper.friend.UID;
-                LorlavanGuiStateTransition.TransiteGuiState<GameSetupGuiState>(this);
+                LorlavanGuiStateTransition.TransiteGuiState<GameSetupGuiState>(this, false);
             }
             else {
                 // Invite to lorvino.

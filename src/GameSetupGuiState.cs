@@ -160,9 +160,9 @@ public class GameSetupGuiState : GuiState{
 
 		FillCurrency(userdataManager.inventoryController.diamonds, userdataManager.inventoryController.stamps);
 
-		itemsPowerups 	= SelectorItemHelper.GetPowerupSelectorItems();
-		itemsMissions 	= SelectorItemHelper.GetMissionSelectorItems();
-		itemsCities 	= SelectorItemHelper.GetCitySelectorItems();
+		itemsPowerups 	= SelectorItemHelper.GetPowerupSelectorItems(0);
+		itemsMissions 	= SelectorItemHelper.GetMissionSelectorItems(0);
+		itemsCities 	= SelectorItemHelper.GetCitySelectorItems(0);
 
 		if (ApplicationGlobals.BetaInfo.betaEnabled)
 		{
@@ -605,7 +605,7 @@ public class GameSetupGuiState : GuiState{
 		int xpPrice = 0;
 		// Sets nextItemPurchasable and nextItemSelectable for the item being updated.
 		MissionData data = SelectorItemHelper.GetMissionData(current.key, out nextItemPurchasable, out nextItemSelectable, out xpPrice);
-		experienceBar.SetData(data);
+		experienceBar.SetData(data, null, false);
 		MissionType prev = MissionLibrary.Instance.GetPreviousMission(mission);
 
 		string prevMission = string.Empty;

@@ -42,7 +42,7 @@ public static class GameSetupUIHelper {
 			} else if(state == MissionLockedIconState.animateUnlocked){
 				iconLocked.gameObject.SetActive(true);
 				AnimationHelper.PlayAnimationByPartialName(lockAnim, "MissionLock_OpenAnim", 1, PlayMode.StopSameLayer);
-				AudioManager.Instance.PlayUnlockSound();
+				AudioManager.Instance.PlayUnlockSound(0);
 			}
 		} else {
 			Jets.LogError("Crap!");

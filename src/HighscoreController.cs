@@ -66,7 +66,7 @@ public class HighscoreController
     {
         for (int i = 0; i < jArray.Count; i++)
         {
-            JObject jMission = (JObject)jArray.GetItem(i);
+            JObject jMission = (JObject)jArray[i];
             MissionType missionType = MissionType.undefined;
             int highscoreValue = 0;
             if (jMission["id"] != null)

@@ -622,7 +622,7 @@ public class MainMenuState : GuiState
         // Item keys are the Modi names, and OnCarouselSelected parses them back. Renaming an enum
         // member changes the key and must match there. The order left, center, right matches the
         // lock images in SetLockedImages.
-        carousel.AddCarouselItem(Modi.singlePlayer.ToString(), "r_BtnCarouselLeft", DictionaryManager.Instance.GetText("PracticeName"), DictionaryManager.Instance.GetText("PracticeInfo"));
+        carousel.AddCarouselItem(Modi.singlePlayer.ToString(), "r_BtnCarouselLeft", DictionaryManager.Instance.GetText("PracticeName"), DictionaryManager.Instance.GetText("PracticeInfo"), false);
         carousel.AddCarouselItem(Modi.versusFriend.ToString(), "r_BtnCarouselCenter", DictionaryManager.Instance.GetText("VersusLockedAction"), DictionaryManager.Instance.GetText(gigya.IsLoggedIn ? "VersusInfoUnlocked" : "VersusInfoLocked"), btnIsActive);
         carousel.AddCarouselItem(Modi.receivedChallenges.ToString(), "r_BtnCarouselRight", DictionaryManager.Instance.GetText("ChallengesLockedAction"), DictionaryManager.Instance.GetText(gigya.IsLoggedIn ? "ChallengesInfoUnlocked" : "ChallengesInfoLocked"), btnIsActive);
         carousel.ActivateContent(true); 

@@ -6,7 +6,7 @@ using UnityEngine.Events;
 /// Static helpers for wiring buttons and toggles, copying image and layout settings, and testing UI
 /// draw order.
 /// </summary>
-public class UGuiHelper
+public static class UGuiHelper
 {
     /// <summary>
     /// Every active Image under parentObj gets this same material instance.
@@ -20,7 +20,7 @@ public class UGuiHelper
         }
     }
 
-    public static void ChangeImageColors(GameObject parent, Color color)
+    public static void ChangeImageColors(this GameObject parent, Color color)
     {
         Image[] children = parent.GetComponentsInChildren<Image>();
 
@@ -70,7 +70,7 @@ public class UGuiHelper
         }
     }
 
-    public static Button AddOnClickListener<T>( GameObject parent, UIEvent<T> action, T arg, string buttonSound = "ButtonBlue", bool playButtonSound = true)
+    public static Button AddOnClickListener<T>(this GameObject parent, UIEvent<T> action, T arg, string buttonSound = "ButtonBlue", bool playButtonSound = true)
     {
         if (parent != null)
         {
@@ -172,7 +172,7 @@ public class UGuiHelper
     /// <summary>
     /// Returns null both when the child is missing and when it has no T.
     /// </summary>
-    public static T GetComponentInChild<T>(GameObject parent, string childName) where T : Component
+    public static T GetComponentInChild<T>(this GameObject parent, string childName) where T : Component
     {
         GameObject go = GameObjectHelper.FindChildByName(parent, childName);
 
@@ -393,6 +393,32 @@ public class UGuiHelper
         }
 
         return new Rect(min.x, min.y, max.x - min.x, max.y - min.y);
+    }
+
+    /// <summary>
+    /// The screen rect around every T under root, inactive ones too when asked. False, with an
+    /// empty rect, when there is none.
+    /// </summary>
+    public static bool GetScreenSpaceRectByContent<T>(GameObject root, out Rect rect, bool includeInactive) where T : Component
+    {
+        rect = new Rect();
+        T[] contents = root.GetComponentsInChildren<T>(includeInactive);
+        if (contents.Length == 0)
+        {
+            return false;
+        }
+
+        rect = GetScreenSpaceRect(contents[0].GetComponent<RectTransform>());
+        for (int i = 1; i < contents.Length; i++)
+        {
+            Rect r = GetScreenSpaceRect(contents[i].GetComponent<RectTransform>());
+            float xMin = Mathf.Min(rect.x, r.x);
+            float yMin = Mathf.Min(rect.y, r.y);
+            float xMax = Mathf.Max(rect.x + rect.width, r.x + r.width);
+            float yMax = Mathf.Max(rect.y + rect.height, r.y + r.height);
+            rect = new Rect(xMin, yMin, xMax - xMin, yMax - yMin);
+        }
+        return true;
     }
 
     public static Vector2 GetParentCanvasSize(Transform transform)
