@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static int nextId;
+        internal static int nextId;
         [NonSerialized] internal int id = ++nextId;
         [NonSerialized] internal bool destroyed;
         [NonSerialized] internal string objName;
@@ -68,15 +68,14 @@ namespace UnityEngine
         {
             if (!Alive(original))
                 throw new ArgumentException("The Object you want to instantiate is null.");
+            var map = new System.Collections.Generic.Dictionary<object, object>(System.Collections.Generic.ReferenceEqualityComparer.Instance);
             GameObject go = original as GameObject ?? (original as Component)?.go;
             if (go == null)
             {
-                Object copy = (Object)original.MemberwiseClone();
-                copy.id = ++nextId;
+                Object copy = PlainForm.Copy(original, map);
                 copy.objName = original.objName + "(Clone)";
                 return copy;
             }
-            var map = new System.Collections.Generic.Dictionary<object, object>(System.Collections.Generic.ReferenceEqualityComparer.Instance);
             GameObject clone = PlainForm.Clone(go, map);
             clone.objName = go.objName + "(Clone)";
             if (position.HasValue)

@@ -29,6 +29,7 @@ namespace UnityEngine
         private static readonly List<Invocation> invokes = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
         private static List<Action> nextFrame = new List<Action>(), endOfFrame = new List<Action>();
+        private static readonly object gate = new object();
         private static readonly Dictionary<string, Func<string, object[], object>> javaClasses = new Dictionary<string, Func<string, object[], object>>();
         private static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
@@ -53,7 +54,8 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroys.Clear();
-            nextFrame.Clear();
+            lock (gate)
+                nextFrame.Clear();
             endOfFrame.Clear();
             javaClasses.Clear();
             RegisterJavaClass("com.unity3d.player.UnityPlayer", (member, args) => member == "currentActivity" ? new AndroidJavaObject("android.app.Activity", null) : null);
@@ -96,13 +98,14 @@ namespace UnityEngine
             RunActions(ref endOfFrame);
         }
 
-        internal static void NextFrame(Action action) { lock (nextFrame) nextFrame.Add(action); }
+        // UnitySendMessage may come from another thread.
+        internal static void NextFrame(Action action) { lock (gate) nextFrame.Add(action); }
         internal static void EndOfFrame(Action action) { endOfFrame.Add(action); }
 
         private static void RunActions(ref List<Action> actions)
         {
             List<Action> run;
-            lock (actions)
+            lock (gate)
             {
                 run = actions;
                 actions = new List<Action>();

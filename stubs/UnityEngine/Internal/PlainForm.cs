@@ -271,6 +271,21 @@ namespace UnityEngine
             }
         }
 
+        // An asset (material, texture, ScriptableObject) copied by the same rules.
+        internal static Object Copy(Object original, Dictionary<object, object> map)
+        {
+            var copy = (Object)New(original.GetType());
+            copy.id = ++Object.nextId;
+            map[original] = copy;
+            CopyFields(original, copy, map);
+            return copy;
+        }
+
+        private static object New(Type t)
+        {
+            return t.GetConstructor(Members, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+        }
+
         private static object Copy(object value, bool engine, Dictionary<object, object> map)
         {
             if (value == null)
@@ -309,7 +324,7 @@ namespace UnityEngine
                 return engine ? value : Skip;
             if (engine || PlainSerializable(t))
             {
-                object copy = t.GetConstructor(Members, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+                object copy = New(t);
                 map[value] = copy;
                 CopyFields(value, copy, map);
                 return copy;
