@@ -223,7 +223,7 @@ public class AllInOneMissionHandler : BaseMissionHandler
 					ResourcePropInfo resourcePropInfo = (customParam as Collision).collider.GetComponentInParent<ResourcePropInfo>();
 					// Only moving props count, matching the score test in the playerBounced case,
 					// so hitting static geometry is not shielded.
-					if (resourcePropInfo != null && resourcePropInfo.actorType != ResourcePropInfo.ActorType.STATIC)
+					if (resourcePropInfo != null && resourcePropInfo.actorType != ActorClassification.undefined)
 					{
 						(sender as AirplaneCollisionComponent).invulnerableOnce = true;
 					}
@@ -257,7 +257,7 @@ public class AllInOneMissionHandler : BaseMissionHandler
 				if (collision.collider != null)
 				{
 					ResourcePropInfo componentInParent = collision.collider.gameObject.GetComponentInParent<ResourcePropInfo>();
-					if (componentInParent != null && componentInParent.actorType != ResourcePropInfo.ActorType.STATIC)
+					if (componentInParent != null && componentInParent.actorType != ActorClassification.undefined)
 					{
 						this.HandleScoreIncrease();
 					}
@@ -468,7 +468,7 @@ public class AllInOneMissionHandler : BaseMissionHandler
 				{
 					// Bounce targets must be moving props facing mostly along z, so they cross the
 					// flight path instead of running beside it.
-					List<SpawnpointLocation> list2 = this.worldSpawnController.activeSpawnpoints.FindAll((SpawnpointLocation item) => item.type == SpawnpointLocation.Type.propActor && item.actorSpeed != ResourcePropInfo.ActorSpeed.STATIC && this.TestSpawnPointInRange(item) && this.TestObjectAlignment(item.spawnedObject));
+					List<SpawnpointLocation> list2 = this.worldSpawnController.activeSpawnpoints.FindAll((SpawnpointLocation item) => item.type == SpawnpointLocation.Type.propActor && item.actorSpeed != ActorSpeed.none && this.TestSpawnPointInRange(item) && this.TestObjectAlignment(item.spawnedObject));
 					this.AddSpawnpointsToMatchList(list2, matchingObjects);
 					return list2.Count > 0;
 				}

@@ -66,7 +66,7 @@ public class GameSetupGuiState : GuiState{
 	private UIExperienceBar					experienceBar;
 
 	private bool							lockCityAndChallenge = false;
-	private MissionType						userUnlockedNewMission = MissionType.First;
+	private MissionType						userUnlockedNewMission = MissionType.undefined;
 
 	private bool							blockPlayButton	= false;
 	private float							hideableGroupTimestamp	= -1;
@@ -215,7 +215,7 @@ public class GameSetupGuiState : GuiState{
 		}
 
 		// The rate-app prompt opens only after a mission was unlocked.
-		if (userUnlockedNewMission != MissionType.First) {
+		if (userUnlockedNewMission != MissionType.undefined) {
 			RateThisAppGuiState r = GameObject.FindObjectOfType<RateThisAppGuiState>();
 			if (r != null) {
 				r.DirectOpen();
@@ -367,8 +367,8 @@ public class GameSetupGuiState : GuiState{
 
 		int offset = 0;
 		// The stored mission is replayed only when no new mission was unlocked.
-		if (userUnlockedNewMission == MissionType.First) {
-			if (userMenuChoices.missionType != MissionType.First )
+		if (userUnlockedNewMission == MissionType.undefined) {
+			if (userMenuChoices.missionType != MissionType.undefined )
 			{
 				menuChoices.missionType = userMenuChoices.missionType;
 				StartNextStackAnim(2, itemsMissions.Find(item => item.key == userMenuChoices.missionType.ToString()).title, lockChoice);
@@ -609,9 +609,9 @@ public class GameSetupGuiState : GuiState{
 		MissionType prev = MissionLibrary.Instance.GetPreviousMission(mission);
 
 		string prevMission = string.Empty;
-		// First stands for "no previous mission", so prevMission stays empty for the first
+		// undefined stands for "no previous mission", so prevMission stays empty for the first
 		// mission.
-		if (prev != MissionType.First ) // Check if there is a previous one
+		if (prev != MissionType.undefined ) // Check if there is a previous one
 		{
 			prevMission += DictionaryManager.Instance.GetText("MissionObjective_" + prev);
 		}
@@ -687,7 +687,7 @@ public class GameSetupGuiState : GuiState{
 				amountOfPowerups.text = string.Empty + 0;
 			}
 		}
-		else if (current.key == PowerUpTypes.Undefined.ToString())
+		else if (current.key == PowerUpTypes.None.ToString())
 		{
 			nextItemPurchasable = false;
 			nextItemSelectable = true;
@@ -696,7 +696,7 @@ public class GameSetupGuiState : GuiState{
 			{
 				amountOfPowerups.text = string.Empty + 0;
 			}
-			Jets.LogWarning(target.key + " UpdatePurchaseItem PowerUpTypes.Undefined");
+			Jets.LogWarning(target.key + " UpdatePurchaseItem PowerUpTypes.None");
 		}
 		else
 		{
@@ -972,7 +972,7 @@ public class GameSetupGuiState : GuiState{
 
 		if (menuChoices != null)
 		{
-			if (menuChoices.powerupType != PowerUpTypes.Undefined)
+			if (menuChoices.powerupType != PowerUpTypes.None)
 			{
 				// A chosen power-up is consumed first, and the game starts only from the success
 				// callback.

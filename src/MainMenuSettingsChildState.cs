@@ -178,7 +178,7 @@ public class MainMenuSettingsChildState : GuiState, IMainMenuChild
 		UGuiHelper.SetToggle(gameObject, "r_ToggleSFX", MainMenuSettingsChildState.SFXKey, null);
 		UGuiHelper.SetToggle(gameObject, "r_ToggleNotifications", MainMenuSettingsChildState.NotificationKey, null);
 		// Guest and offline modes show the dictionary text and leave loggedInWith as it is.
-		if (this.gigya.LoginPlatform == GigyaWrapper.Provider.guestAccount || UserDataManager.OfflineModusEnabled)
+		if (this.gigya.LoginPlatform == GigyaLoginPlatform.None || UserDataManager.OfflineModusEnabled)
 		{
 			this.loggedInText.text = DictionaryManager.Instance.GetText("Settings_GuestAccount", true);
 			this.likeOnFacebook.SetActive(true);

@@ -113,13 +113,13 @@ public class MissionRelatedUIHandler
 	}
 
 	/// <summary>
-	/// Type None uses the default marker. Otherwise score effects get missionFXIcon and follow
+	/// Type undefined uses the default marker. Otherwise score effects get missionFXIcon and follow
 	/// markers get pickupMarker.
 	/// </summary>
 	private RectTransform CreateMarkerObject(MissionType missionType, bool isTweenObj = false)
 	{
 		Sprite icon = null;
-        if (missionType == MissionType.None)
+        if (missionType == MissionType.undefined)
         {
             icon = (Sprite)MissionLibrary.Instance.defaultFxMarker;
         }

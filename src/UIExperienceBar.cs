@@ -84,7 +84,7 @@ public partial class UIExperienceBar : MonoBehaviour {
     }
     
     public void SetData(MissionData currentData, UnlockOverlayGuiState unlockGuiState, bool useIntro) {
-        if(!initialized || currentData == null || currentData.mission == MissionType.INVALID) {
+        if(!initialized || currentData == null || currentData.mission == MissionType.undefined) {
             return;
         }
         // Reset must run before currentData is assigned, because it sets currentData to null.
@@ -326,7 +326,7 @@ public partial class UIExperienceBar : MonoBehaviour {
                 
                 if(isMissionNextUnlock) {
                     var nextType = MissionLibrary.Instance.GetNextUnlockMission(currentData.mission);
-                    if(nextType != MissionType.INVALID) {
+                    if(nextType != MissionType.undefined) {
                         unlockGuiState.Show(nextType, wings);
                     } else {
                         Jets.Log("ERROR!: No more missions to unlock... is this oke?");

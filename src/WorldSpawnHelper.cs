@@ -256,7 +256,7 @@ public class WorldSpawnHelper
     }
 
     /// <summary>
-    /// Chunks without ResourceChunkInfo or with MissionType.None are always skipped, so asking for
+    /// Chunks without ResourceChunkInfo or with MissionType.undefined are always skipped, so asking for
     /// None returns an empty list.
     /// </summary>
     public static List<GameObject> FilterChunksByMissionType(List<GameObject> introChunks, MissionType type) {
@@ -265,7 +265,7 @@ public class WorldSpawnHelper
         foreach(GameObject go in introChunks) {
             ResourceChunkInfo chunkInfo = go.GetComponent<ResourceChunkInfo>();
 
-            if(chunkInfo == null || chunkInfo.missionType == MissionType.None)
+            if(chunkInfo == null || chunkInfo.missionType == MissionType.undefined)
                 continue;
 
             if(chunkInfo.missionType == type) {
@@ -380,7 +380,7 @@ public class WorldSpawnHelper
         }
         
             // if there is no mission to spawn
-            if(missionType == MissionType.None) {
+            if(missionType == MissionType.undefined) {
                 // validate that the spawned location is actually part of the map
                 ChunkCollectionType lambdaType = currentSceneryType;
                 if(Array.Find(levelDescriptor.chunkCollections, item => item.type == lambdaType) != null) {
@@ -406,7 +406,7 @@ public class WorldSpawnHelper
                 foreach(GameObject check in chunkCollection.intro) {
                     ResourceChunkInfo chunkInfo = check.GetComponent<ResourceChunkInfo>();
 
-                    if(chunkInfo == null || chunkInfo.missionType == MissionType.None) {
+                    if(chunkInfo == null || chunkInfo.missionType == MissionType.undefined) {
                         continue;
                     }
 

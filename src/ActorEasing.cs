@@ -1,0 +1,6 @@
+public enum ActorEasing
+{
+    none,
+    easeIn,
+    easeOut
+}

@@ -1,0 +1,8 @@
+public enum ActorSpeed
+{
+    undefined,
+    none,
+    slow,
+    normal,
+    fast
+}

@@ -1,0 +1,9 @@
+public enum AirplaneAnimationAction
+{
+    spawn,
+    crash,
+    normalToFast,
+    fastToNormal,
+    normalToSlow,
+    slowToNormal
+}

@@ -1,0 +1,9 @@
+public enum AirplaneState
+{
+    startup,
+    flyingNormal,
+    flyingInvulnerable,
+    obstacleHit,
+    restoreAfterHit,
+    ending
+}

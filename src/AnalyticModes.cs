@@ -1,0 +1,6 @@
+public enum AnalyticModes
+{
+    Singleplayer,
+    Challenger,
+    AcceptingChallenge
+}

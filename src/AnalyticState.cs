@@ -1,0 +1,5 @@
+public enum AnalyticState
+{
+    Press,
+    Use
+}

@@ -1,0 +1,11 @@
+public enum AudioChannelIDX
+{
+    Default,
+    GameSceneFX,
+    GameSceneMusic,
+    InterfaceFX,
+    MainMenu,
+    MainMenuIntro,
+    GameHUD,
+    AccessPoint
+}

@@ -1,0 +1,5 @@
+public enum ChunkCollectionType
+{
+    undefined,
+    street
+}

@@ -1,0 +1,7 @@
+public enum ChunkPlacementType
+{
+    intro,
+    enter,
+    repeat,
+    exit
+}

@@ -1,0 +1,7 @@
+public enum CityType
+{
+    Undefined,
+    ams,
+    nyc,
+    mal
+}

@@ -1,0 +1,7 @@
+public enum CoinPaternType
+{
+    none,
+    grid,
+    spiralCW,
+    spiralCCW
+}

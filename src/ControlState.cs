@@ -1,0 +1,7 @@
+public enum ControlState
+{
+    Swipe,
+    zSwipe,
+    Acceloremeter,
+    Debug
+}

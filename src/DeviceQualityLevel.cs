@@ -1,0 +1,5 @@
+public enum DeviceQualityLevel
+{
+    LowMemory,
+    Good
+}

@@ -1,0 +1,6 @@
+public enum FlightDataStatus
+{
+    Unknown,
+    New,
+    Read
+}

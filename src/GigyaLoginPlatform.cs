@@ -1,0 +1,7 @@
+public enum GigyaLoginPlatform
+{
+    None,
+    Facebook,
+    GooglePlus,
+    Twitter
+}

@@ -1,0 +1,5 @@
+public enum GigyaUserType
+{
+    self,
+    friend
+}

@@ -1,0 +1,5 @@
+public enum JetsAudioTypes
+{
+    undefined,
+    Custom
+}

@@ -1,0 +1,6 @@
+public enum MissionExclussion
+{
+    None,
+    All,
+    Rockets
+}

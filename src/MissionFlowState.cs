@@ -1,0 +1,5 @@
+public enum MissionFlowState
+{
+    intro,
+    gameplay
+}

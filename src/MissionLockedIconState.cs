@@ -1,0 +1,8 @@
+public enum MissionLockedIconState
+{
+    hidden,
+    visible,
+    locked,
+    unlocked,
+    animateUnlocked
+}

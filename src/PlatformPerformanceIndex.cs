@@ -1,0 +1,7 @@
+public enum PlatformPerformanceIndex
+{
+    optimal,
+    fallbackRequired,
+    insufficientHardware,
+    insufficientScreenRes
+}

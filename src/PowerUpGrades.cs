@@ -1,0 +1,6 @@
+public enum PowerUpGrades
+{
+    Bronze,
+    Silver,
+    Gold
+}

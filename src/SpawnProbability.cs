@@ -1,0 +1,10 @@
+public enum SpawnProbability
+{
+    never,
+    rare,
+    belowAverage,
+    average,
+    aboveAverage,
+    often,
+    always
+}

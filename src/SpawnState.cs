@@ -1,0 +1,7 @@
+public enum SpawnState
+{
+    intro,
+    enter,
+    repeat,
+    exit
+}

@@ -1,0 +1,9 @@
+public enum WorldEventObjectType
+{
+    undefined,
+    actor,
+    prop,
+    pickup,
+    breakableObject,
+    flyThroughObject
+}

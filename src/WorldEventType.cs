@@ -1,0 +1,19 @@
+public enum WorldEventType
+{
+    undefined,
+    missionStarted,
+    chunkSpawned,
+    worldObjectEnabled,
+    worldObjectDisabled,
+    beforeHandleCollision,
+    playerCollide,
+    playerBounced,
+    playerPickup,
+    playerBarrelRoll,
+    playerDied,
+    playerRevived,
+    boosterUsed,
+    breakObject,
+    flyThrough,
+    forceTriggered
+}
