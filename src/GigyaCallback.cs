@@ -1,0 +1,1 @@
+public delegate void GigyaCallback(bool succesfull, string statusCode);

@@ -1,0 +1,3 @@
+using System.Collections.Generic;
+
+public delegate void GigyaScoreCallback(bool succesfull, string statusCode, List<GigyaScoringUser> users);

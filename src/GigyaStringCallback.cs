@@ -1,0 +1,1 @@
+public delegate void GigyaStringCallback(bool succesfull, string statusCode, string data);

@@ -1,0 +1,1 @@
+public delegate void GigyaUserCallback(bool succesfull, string statusCode, GigyaUser user, GigyaLoginPlatform platform);

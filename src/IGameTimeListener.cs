@@ -1,0 +1,4 @@
+public interface IGameTimeListener
+{
+    void UpdateGameTime(float globalGameTime, float deltaGameTime, float speedIndipendantGameTime);
+}

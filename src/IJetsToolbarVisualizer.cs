@@ -1,0 +1,6 @@
+public interface IJetsToolbarVisualizer
+{
+    bool GizmoState { get; set; }
+    void DrawToolbarSceneVisuals();
+    void Dispose();
+}

@@ -1,0 +1,4 @@
+public interface IResettableGameObject
+{
+    void ResetGameObject();
+}

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void PictureLoaded(Texture2D picture);

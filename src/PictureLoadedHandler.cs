@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void PictureLoadedHandler(Texture2D picture, string url);

@@ -1,0 +1,1 @@
+public delegate void PlaneStateChangeCallback(AirplaneState oldState, AirplaneState newState);

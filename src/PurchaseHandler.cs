@@ -1,0 +1,1 @@
+public delegate void PurchaseHandler(PurchasableItem item, bool succesfull, string message, object arg);

@@ -1,0 +1,1 @@
+public delegate void WorldEvent<T>(T arg);
