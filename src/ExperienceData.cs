@@ -1,0 +1,13 @@
+using System;
+
+/// <summary>
+/// XP of one mission: the level, the XP and the bounds of the current level.
+/// </summary>
+[Serializable]
+public class ExperienceData
+{
+    public int Level;
+    public int XP;
+    public int min;
+    public int max;
+}
