@@ -23,8 +23,8 @@ namespace UnityEngine
         internal static bool QuitRequested;
 
         internal static readonly List<GameObject> GameObjects = new List<GameObject>();
-        internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
-        private static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
+        internal static readonly List<Behaviour> Behaviours = new List<Behaviour>();
+        private static readonly List<Behaviour> startQueue = new List<Behaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Invocation> invokes = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
@@ -78,12 +78,12 @@ namespace UnityEngine
             RunActions(ref nextFrame);
             RunStarts();
             PhysicsWorld.Step();
-            foreach (MonoBehaviour b in Behaviours.ToArray())
+            foreach (Behaviour b in Behaviours.ToArray())
                 if (b.started && b.live && !b.destroyed && b.go.activeInHierarchy)
                     Send(b, "Update", null, false);
             ResumeCoroutines(false);
             RunInvokes();
-            foreach (MonoBehaviour b in Behaviours.ToArray())
+            foreach (Behaviour b in Behaviours.ToArray())
                 if (b.started && b.live && !b.destroyed && b.go.activeInHierarchy)
                     Send(b, "LateUpdate", null, false);
             ResumeCoroutines(true);
@@ -121,9 +121,9 @@ namespace UnityEngine
         {
             while (startQueue.Count > 0)
             {
-                MonoBehaviour[] run = startQueue.ToArray();
+                Behaviour[] run = startQueue.ToArray();
                 startQueue.Clear();
-                foreach (MonoBehaviour b in run)
+                foreach (Behaviour b in run)
                 {
                     if (b.started || !b.live || b.destroyed || !b.go.activeInHierarchy)
                         continue;
@@ -140,7 +140,7 @@ namespace UnityEngine
             MethodInfo found;
             if (methods.TryGetValue((type, name, hasArg), out found))
                 return found;
-            for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour); t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -177,7 +177,7 @@ namespace UnityEngine
         }
 
         // A message that returns an IEnumerator runs as a coroutine. Tells whether the script has the method.
-        internal static bool Send(MonoBehaviour b, string name, object arg, bool hasArg)
+        internal static bool Send(Behaviour b, string name, object arg, bool hasArg)
         {
             MethodInfo m = FindMethod(b.GetType(), name, hasArg);
             if (m == null)
@@ -195,15 +195,15 @@ namespace UnityEngine
             {
                 Debug.LogException(e);
             }
-            if (result is IEnumerator routine)
-                StartCoroutine(b, routine, null);
+            if (result is IEnumerator routine && b is MonoBehaviour script)
+                StartCoroutine(script, routine, null);
             return true;
         }
 
         // Sends a message to every script of every active object.
         internal static void Broadcast(string name, object arg, bool hasArg)
         {
-            foreach (MonoBehaviour b in Behaviours.ToArray())
+            foreach (Behaviour b in Behaviours.ToArray())
                 if (!b.destroyed && b.go.activeInHierarchy)
                     Send(b, name, arg, hasArg);
         }
@@ -222,7 +222,7 @@ namespace UnityEngine
         {
             foreach (Component c in go.components.ToArray())
             {
-                if (!(c is MonoBehaviour b) || b.destroyed || go.activeInHierarchy != active)
+                if (!(c is Behaviour b) || b.destroyed || go.activeInHierarchy != active)
                     continue;
                 if (active)
                     Wake(b);
@@ -235,7 +235,7 @@ namespace UnityEngine
         }
 
         // Awake the first time the object is active, then OnEnable when the script is enabled.
-        internal static void Wake(MonoBehaviour b)
+        internal static void Wake(Behaviour b)
         {
             if (!b.awoken)
             {
@@ -245,18 +245,19 @@ namespace UnityEngine
             Refresh(b);
         }
 
-        private static void Sleep(MonoBehaviour b)
+        private static void Sleep(Behaviour b)
         {
             if (b.live)
             {
                 b.live = false;
                 Send(b, "OnDisable", null, false);
             }
-            StopCoroutines(b, null);
+            if (b is MonoBehaviour script)
+                StopCoroutines(script, null);
         }
 
         // Brings OnEnable / OnDisable in line with enabled and the object's state.
-        internal static void Refresh(MonoBehaviour b)
+        internal static void Refresh(Behaviour b)
         {
             if (b.destroyed || (object)b.go == null)
                 return;
@@ -327,7 +328,7 @@ namespace UnityEngine
         {
             if (c.destroyed)
                 return;
-            if (c is MonoBehaviour b)
+            if (c is Behaviour b)
             {
                 Sleep(b);
                 if (b.awoken)
