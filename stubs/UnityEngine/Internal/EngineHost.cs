@@ -70,7 +70,7 @@ namespace UnityEngine
             Application.loadedLevelName = "";
         }
 
-        // One frame of 1/30 s: later-frame work, Start, physics, Update, coroutines, Invoke, LateUpdate, end of frame.
+        // One frame of 1/30 s: later-frame work, Start, physics, Update, coroutines, Invoke, LateUpdate, Destroy, end of frame.
         internal static void RunFrame()
         {
             Time.Advance();
@@ -86,7 +86,6 @@ namespace UnityEngine
             foreach (Behaviour b in Behaviours.ToArray())
                 if (b.started && b.live && !b.destroyed && b.go.activeInHierarchy)
                     Send(b, "LateUpdate", null, false);
-            ResumeCoroutines(true);
             foreach (KeyValuePair<Object, float> d in destroys.ToArray())
             {
                 if (d.Value <= Time.time)
@@ -95,6 +94,7 @@ namespace UnityEngine
                     DestroyNow(d.Key);
                 }
             }
+            ResumeCoroutines(true);
             RunActions(ref endOfFrame);
         }
 
@@ -145,9 +145,9 @@ namespace UnityEngine
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     int count = m.GetParameters().Length;
-                    if (m.Name != name || count > 1 || m.IsGenericMethodDefinition)
+                    if (m.Name != name || count > (hasArg ? 1 : 0) || m.IsGenericMethodDefinition)
                         continue;
-                    if (found == null || count == (hasArg ? 1 : 0))
+                    if (found == null || count == 1)
                         found = m;
                 }
             }
@@ -159,8 +159,11 @@ namespace UnityEngine
         internal static object Call(MonoBehaviour b, string name, object arg)
         {
             MethodInfo m = FindMethod(b.GetType(), name, arg != null);
-            if (m == null)
-                return null;
+            return m == null ? null : Run(m, b, arg);
+        }
+
+        private static object Run(MethodInfo m, Behaviour b, object arg)
+        {
             try
             {
                 return m.Invoke(b, m.GetParameters().Length == 1 ? new[] { arg } : null);
@@ -182,20 +185,7 @@ namespace UnityEngine
             MethodInfo m = FindMethod(b.GetType(), name, hasArg);
             if (m == null)
                 return false;
-            object result = null;
-            try
-            {
-                result = m.Invoke(b, m.GetParameters().Length == 1 ? new[] { arg } : null);
-            }
-            catch (TargetInvocationException e)
-            {
-                Debug.LogException(e.InnerException);
-            }
-            catch (ArgumentException e)
-            {
-                Debug.LogException(e);
-            }
-            if (result is IEnumerator routine && b is MonoBehaviour script)
+            if (Run(m, b, arg) is IEnumerator routine && b is MonoBehaviour script)
                 StartCoroutine(script, routine, null);
             return true;
         }
