@@ -67,7 +67,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.go = this;
             components.Add(c);
-            if (c is Behaviour b)
+            if (c is MonoBehaviour b)
             {
                 EngineHost.Behaviours.Add(b);
                 if (activeInHierarchy)
@@ -202,11 +202,9 @@ namespace UnityEngine
         }
     }
 
-    // Scripts, and the engine's own behaviours such as Animation, get Awake, OnEnable, Start and the other messages.
     public class Behaviour : Component
     {
         private bool enabledValue = true;
-        [NonSerialized] internal bool awoken, live, started;
 
         public bool enabled
         {
@@ -214,13 +212,16 @@ namespace UnityEngine
             set
             {
                 enabledValue = value;
-                EngineHost.Refresh(this);
+                if (this is MonoBehaviour b)
+                    EngineHost.Refresh(b);
             }
         }
     }
 
     public class MonoBehaviour : Behaviour
     {
+        [NonSerialized] internal bool awoken, live, started;
+
         public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, 0f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
 

@@ -23,8 +23,8 @@ namespace UnityEngine
         internal static bool QuitRequested;
 
         internal static readonly List<GameObject> GameObjects = new List<GameObject>();
-        internal static readonly List<Behaviour> Behaviours = new List<Behaviour>();
-        private static readonly List<Behaviour> startQueue = new List<Behaviour>();
+        internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
+        private static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Invocation> invokes = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
@@ -78,12 +78,12 @@ namespace UnityEngine
             RunActions(ref nextFrame);
             RunStarts();
             PhysicsWorld.Step();
-            foreach (Behaviour b in Behaviours.ToArray())
+            foreach (MonoBehaviour b in Behaviours.ToArray())
                 if (b.started && b.live && !b.destroyed && b.go.activeInHierarchy)
                     Send(b, "Update", null, false);
             ResumeCoroutines(false);
             RunInvokes();
-            foreach (Behaviour b in Behaviours.ToArray())
+            foreach (MonoBehaviour b in Behaviours.ToArray())
                 if (b.started && b.live && !b.destroyed && b.go.activeInHierarchy)
                     Send(b, "LateUpdate", null, false);
             foreach (KeyValuePair<Object, float> d in destroys.ToArray())
@@ -121,9 +121,9 @@ namespace UnityEngine
         {
             while (startQueue.Count > 0)
             {
-                Behaviour[] run = startQueue.ToArray();
+                MonoBehaviour[] run = startQueue.ToArray();
                 startQueue.Clear();
-                foreach (Behaviour b in run)
+                foreach (MonoBehaviour b in run)
                 {
                     if (b.started || !b.live || b.destroyed || !b.go.activeInHierarchy)
                         continue;
@@ -140,7 +140,7 @@ namespace UnityEngine
             MethodInfo found;
             if (methods.TryGetValue((type, name, hasArg), out found))
                 return found;
-            for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour); t = t.BaseType)
+            for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -162,7 +162,7 @@ namespace UnityEngine
             return m == null ? null : Run(m, b, arg);
         }
 
-        private static object Run(MethodInfo m, Behaviour b, object arg)
+        private static object Run(MethodInfo m, MonoBehaviour b, object arg)
         {
             try
             {
@@ -180,20 +180,20 @@ namespace UnityEngine
         }
 
         // A message that returns an IEnumerator runs as a coroutine. Tells whether the script has the method.
-        internal static bool Send(Behaviour b, string name, object arg, bool hasArg)
+        internal static bool Send(MonoBehaviour b, string name, object arg, bool hasArg)
         {
             MethodInfo m = FindMethod(b.GetType(), name, hasArg);
             if (m == null)
                 return false;
-            if (Run(m, b, arg) is IEnumerator routine && b is MonoBehaviour script)
-                StartCoroutine(script, routine, null);
+            if (Run(m, b, arg) is IEnumerator routine)
+                StartCoroutine(b, routine, null);
             return true;
         }
 
         // Sends a message to every script of every active object.
         internal static void Broadcast(string name, object arg, bool hasArg)
         {
-            foreach (Behaviour b in Behaviours.ToArray())
+            foreach (MonoBehaviour b in Behaviours.ToArray())
                 if (!b.destroyed && b.go.activeInHierarchy)
                     Send(b, name, arg, hasArg);
         }
@@ -212,7 +212,7 @@ namespace UnityEngine
         {
             foreach (Component c in go.components.ToArray())
             {
-                if (!(c is Behaviour b) || b.destroyed || go.activeInHierarchy != active)
+                if (!(c is MonoBehaviour b) || b.destroyed || go.activeInHierarchy != active)
                     continue;
                 if (active)
                     Wake(b);
@@ -225,7 +225,7 @@ namespace UnityEngine
         }
 
         // Awake the first time the object is active, then OnEnable when the script is enabled.
-        internal static void Wake(Behaviour b)
+        internal static void Wake(MonoBehaviour b)
         {
             if (!b.awoken)
             {
@@ -235,19 +235,18 @@ namespace UnityEngine
             Refresh(b);
         }
 
-        private static void Sleep(Behaviour b)
+        private static void Sleep(MonoBehaviour b)
         {
             if (b.live)
             {
                 b.live = false;
                 Send(b, "OnDisable", null, false);
             }
-            if (b is MonoBehaviour script)
-                StopCoroutines(script, null);
+            StopCoroutines(b, null);
         }
 
         // Brings OnEnable / OnDisable in line with enabled and the object's state.
-        internal static void Refresh(Behaviour b)
+        internal static void Refresh(MonoBehaviour b)
         {
             if (b.destroyed || (object)b.go == null)
                 return;
@@ -318,7 +317,7 @@ namespace UnityEngine
         {
             if (c.destroyed)
                 return;
-            if (c is Behaviour b)
+            if (c is MonoBehaviour b)
             {
                 Sleep(b);
                 if (b.awoken)
