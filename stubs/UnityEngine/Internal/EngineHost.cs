@@ -63,6 +63,7 @@ namespace UnityEngine
             NetworkOn = true;
             QuitRequested = false;
             Time.Reset();
+            Random.InitState(0);
             Input.Reset();
             Screen.SetResolution(1280, 720, true);
             Resources.Reset();
