@@ -72,6 +72,11 @@ namespace DG.Tweening
 
         float Evaluate(float t)
         {
+            // The engine's AnimationCurve holds no keys to evaluate: a curve eases linearly.
+            if (curve != null)
+            {
+                return t;
+            }
             switch (ease)
             {
                 case Ease.Linear:
