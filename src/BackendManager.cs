@@ -2,13 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Org.BouncyCastle.Crypto.Engines;
-using Org.BouncyCastle.Crypto.Modes;
-using Org.BouncyCastle.Crypto.Paddings;
-using Org.BouncyCastle.Crypto.Parameters;
 
 /// <summary>
 /// The game's client of its server. Each request is a call (a dictionary holding the call name and its fields) posted as the
@@ -299,22 +294,16 @@ public class BackendManager : BaseManager
         }
     }
 
+    /// <summary>
+    /// The backend's cipher with its key; null when the text cannot be encrypted or decrypted.
+    /// </summary>
     public static string EncryptData(string data)
     {
-        return Convert.ToBase64String(Crypt(true, Encoding.UTF8.GetBytes(data)));
+        return SerializeAndEncryptHelper.EncryptData(data, ApplicationGlobals.BackendInfo.encryptionKey);
     }
 
     public static string DecryptData(string data)
     {
-        return Encoding.UTF8.GetString(Crypt(false, Convert.FromBase64String(data)));
-    }
-
-    // Rijndael with a 256-bit block, as the 32-byte IV implies (.NET's Aes has only 128-bit blocks), CBC with PKCS7 padding.
-    private static byte[] Crypt(bool encrypt, byte[] data)
-    {
-        PaddedBufferedBlockCipher cipher = new PaddedBufferedBlockCipher(new CbcBlockCipher(new RijndaelEngine(256)), new Pkcs7Padding());
-        cipher.Init(encrypt, new ParametersWithIV(new KeyParameter(Encoding.UTF8.GetBytes(ApplicationGlobals.BackendInfo.encryptionKey)),
-            Encoding.UTF8.GetBytes(ApplicationGlobals.BackendInfo.encryptionIV)));
-        return cipher.DoFinal(data);
+        return SerializeAndEncryptHelper.DecryptData(data, ApplicationGlobals.BackendInfo.encryptionKey);
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the game's server (ApplicationGlobals.BackendInfo): plain HTTP on 127.0.0.1; each call is a POST to <base>/<call name> with the form field "data",
-// the request's JSON encrypted as the client encrypts it; the reply is the envelope {response_type, versions_state, response_data}, encrypted the same way.
+// the request's JSON encrypted as the client encrypts it (the game's own SerializeAndEncryptHelper with the backend key); the reply is the envelope
+// {response_type, versions_state, response_data}, encrypted the same way.
 using System;
 using System.IO;
 using System.Net;
@@ -14,7 +15,6 @@ namespace JetsBackend
     public class BackendServer : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
-        readonly BackendCipher cipher = new BackendCipher(ApplicationGlobals.BackendInfo.encryptionKey, ApplicationGlobals.BackendInfo.encryptionIV);
         readonly BackendCalls calls;
         Thread thread;
 
@@ -66,7 +66,7 @@ namespace JetsBackend
                 string call = context.Request.Url.Segments[context.Request.Url.Segments.Length - 1];
                 string form = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 string data = HttpUtility.ParseQueryString(form)["data"];
-                JObject request = JObject.Parse(ApplicationGlobals.BackendInfo.useEncryption ? cipher.Decrypt(data) : data);
+                JObject request = JObject.Parse(ApplicationGlobals.BackendInfo.useEncryption ? SerializeAndEncryptHelper.DecryptData(data, ApplicationGlobals.BackendInfo.encryptionKey) : data);
                 JObject reply = calls.Handle(call, request);
                 if (reply == null)
                 {
@@ -77,7 +77,7 @@ namespace JetsBackend
                 {
                     body = reply.ToString(Formatting.None);
                     if (ApplicationGlobals.BackendInfo.useEncryption)
-                        body = cipher.Encrypt(body);
+                        body = SerializeAndEncryptHelper.EncryptData(body, ApplicationGlobals.BackendInfo.encryptionKey);
                 }
             }
             catch (Exception e)
