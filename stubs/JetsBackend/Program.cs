@@ -24,7 +24,7 @@ namespace JetsBackend
             ManualResetEvent stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
             AppDomain.CurrentDomain.ProcessExit += (sender, e) => stop.Set();
-            using (BackendServer server = new BackendServer(port, dataFolder, null))
+            using (BackendServer server = new BackendServer(port, dataFolder, GlobalGameplaySettings.GetXML))
             {
                 server.Start();
                 Console.WriteLine("JetsBackend listening on " + server.Url + ", data in " + dataFolder);
