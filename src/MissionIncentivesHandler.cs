@@ -81,7 +81,7 @@ public class MissionIncentivesHandler
         }
     }
 
-    public void ShowMissionPopup(Sprite icon,bool checkForCombo)
+    public void ShowMissionPopup(Sprite icon,bool checkForCombo = false)
     {
         //Load missionPopupFX prefab
         if(missionPopupFX == null)
