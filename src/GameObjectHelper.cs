@@ -90,6 +90,19 @@ public static class GameObjectHelper
     }
 
     /// <summary>
+    /// Hides the object and its whole subtree from the hierarchy view.
+    /// </summary>
+    public static void SetHideFlagsRecursively(GameObject go)
+    {
+        go.hideFlags = HideFlags.HideInHierarchy;
+        Transform parent = go.transform;
+        for (int i = 0; i < parent.childCount; i++)
+        {
+            SetHideFlagsRecursively(parent.GetChild(i).gameObject);
+        }
+    }
+
+    /// <summary>
     /// Every MonoBehaviour in the scene that implements T.
     /// </summary>
     public static List<MonoBehaviour> GetMonoBehavioursByInterface<T>() where T : class

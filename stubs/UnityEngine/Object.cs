@@ -19,6 +19,8 @@ namespace UnityEngine
 
         public int GetInstanceID() { return id; }
 
+        [NonSerialized] public HideFlags hideFlags;
+
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         internal static bool Alive(Object o) { return (object)o != null && !o.destroyed; }
@@ -87,6 +89,8 @@ namespace UnityEngine
             return (Object)map[original];
         }
     }
+
+    public enum HideFlags { None = 0, HideInHierarchy = 1 }
 
     public class ScriptableObject : Object
     {
