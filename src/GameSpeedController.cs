@@ -40,7 +40,7 @@ public class GameSpeedController : BaseController
         }
 
         // Listeners are collected on the first tick, when the game state has set up every
-        // controller.
+        // controller, and run in the order they were made.
         if (listeners == null)
         {
             listeners = GameObjectHelper.GetMonoBehavioursByInterface<IGameTimeListener>();

@@ -28,8 +28,9 @@ public class JetsGameState : GameState
 
     /// <summary>
     /// Controllers found in the scene are used and the missing ones created; each registers itself
-    /// on the GameplayAccesPoint as it wakes. The scene initializes them after this, so the clock
-    /// stays paused until the state activates.
+    /// on the GameplayAccesPoint as it wakes. The clock runs them in this order: the world is built
+    /// before the mission looks for its intro chunk, and the camera follows the plane's new place.
+    /// The scene initializes them after this, so the clock stays paused until the state activates.
     /// </summary>
     public override void Initialize()
     {
@@ -37,13 +38,13 @@ public class JetsGameState : GameState
 
         gameSessionDataController = GetControllerOrCreate<GameSessionDataController>();
         gameSpeedController = GetControllerOrCreate<GameSpeedController>();
-        missionController = GetControllerOrCreate<MissionController>();
         GetControllerOrCreate<FXController>();
         worldEventController = GetControllerOrCreate<WorldEventController>();
         worldSpawnController = GetControllerOrCreate<WorldSpawnController>();
+        playerController = GetControllerOrCreate<PlayerController>();
+        missionController = GetControllerOrCreate<MissionController>();
         cameraController = GetControllerOrCreate<CameraController>();
         GetControllerOrCreate<GhostPlayerController>();
-        playerController = GetControllerOrCreate<PlayerController>();
 
         gameSpeedController.Pause();
 
@@ -67,8 +68,8 @@ public class JetsGameState : GameState
 
         GameSessionData session = gameSessionDataController.playerGameSession;
         worldSpawnController.SetSaveData();
-        bool playIntro = worldSpawnController.SetMissionDependencies(session);
         worldSpawnController.ActivateWorldSpawning(playerController.motionHandler, gameSpeedController);
+        bool playIntro = worldSpawnController.SetMissionDependencies(session);
 
         guiState = CreateChildState(typeof(IngameGuiState)) as IngameGuiState;
         guiState.SetParent(this);
@@ -236,8 +237,9 @@ public class JetsGameState : GameState
     }
 
     /// <summary>
-    /// The lives are up: gameplay pauses while the revive popup is open. When it closes, a revive
-    /// (which gives a life back) resumes play, else the game is over.
+    /// The lives are up: the flight so far becomes the session's ghost, and gameplay pauses while
+    /// the revive popup is open. When it closes, a revive (which gives a life back) resumes play,
+    /// else the game is over.
     /// </summary>
     private void OnLivesUp()
     {
@@ -246,7 +248,8 @@ public class JetsGameState : GameState
             return;
         }
 
-        if (guiState == null || guiState.revivePopup == null)
+        gameSessionDataController.playerGameSession.ghostData = playerController.ghostRecordHandler.GetGhostData();
+        if (guiState.revivePopup == null)
         {
             GameOver();
             return;
@@ -269,27 +272,17 @@ public class JetsGameState : GameState
         {
             ResumeGameplay(false);
         }
-        else
+        else if (guiState.hud.Activated && !guiState.hud.IsTogglingActivate)
         {
+            // Unless the popup ended the game itself, which takes the HUD down.
             GameOver();
         }
     }
 
-    /// <summary>
-    /// The session gets the player's ghost before the game-over screen hands it on.
-    /// </summary>
     private void GameOver()
     {
-        if (isGameOver)
-        {
-            return;
-        }
         isGameOver = true;
-
-        GameSessionData session = gameSessionDataController.playerGameSession;
-        session.ghostData = playerController.ghostRecordHandler.GetGhostData();
-        AnalyticsHelper.HandleSession(session);
-
+        AnalyticsHelper.HandleSession(gameSessionDataController.playerGameSession);
         guiState.GameOver();
     }
 }

@@ -1,0 +1,336 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using JetsBackend;
+using UnityEngine;
+using UnityPlayer;
+using Xunit;
+
+namespace Jets.Tests
+{
+    /// <summary>
+    /// The game scene, reached from the game set-up's Play as a guest, against the server stand-in. The level is
+    /// scene content the project does not ship: each test writes a small AmsterdamScene of its own.
+    /// </summary>
+    public class GameSceneTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "jets-game-" + Guid.NewGuid().ToString("N"));
+        readonly StringWriter output = new StringWriter();
+        readonly BackendServer server;
+        readonly string url;
+        Player player;
+
+        public GameSceneTests()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            url = "http://127.0.0.1:" + port;
+            server = new BackendServer(port, Path.Combine(dir, "backend"), GlobalGameplaySettings.GetXML);
+            server.Start();
+        }
+
+        public void Dispose()
+        {
+            if (player != null)
+            {
+                player.Dispose();
+            }
+            server.Dispose();
+            Directory.Delete(dir, true);
+        }
+
+        // A chunk of 40 units along z, an intro chunk when a mission is given.
+        static string Chunk(string name, string mission)
+        {
+            string info = mission == null ? "{\"placement\": \"repeat\"}" : "{\"missionType\": \"" + mission + "\", \"placement\": \"intro\"}";
+            string intro = mission == null ? "" : ", {\"name\": \"Mission\"}, {\"name\": \"IntroCamera\", \"components\": [{\"type\": \"Camera\"}]}";
+            return "{\"name\": \"" + name + "\", \"components\": [{\"type\": \"ResourceChunkInfo\", \"fields\": " + info + "}], \"children\": ["
+                + "{\"name\": \"Snappoints\", \"children\": [{\"name\": \"SnappointStart\"}, {\"name\": \"SnappointEnd\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": 0, \"y\": 0, \"z\": 40}}}]}]}"
+                + intro + "]}";
+        }
+
+        static string Box(string name, string layer, bool trigger, float x, float y, float z, string extra = "")
+        {
+            return "{\"name\": \"" + name + "\", \"layer\": \"" + layer + "\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": " + x + ", \"y\": " + y + ", \"z\": " + z + "}}}, "
+                + "{\"type\": \"BoxCollider\", \"fields\": {\"isTrigger\": " + (trigger ? "true" : "false") + "}}" + extra + "]}";
+        }
+
+        // The pickup's info sits on the parent of its trigger, as the stamps mission reads it.
+        static string Pickup(string classification, float z)
+        {
+            return "{\"name\": \"" + classification + "\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": 0, \"y\": 1, \"z\": " + z + "}}}, "
+                + "{\"type\": \"ResourcePickupInfo\", \"fields\": {\"classification\": \"" + classification + "\"}}], \"children\": [" + Box("Trigger", "Pickups", true, 0, 0, 0) + "]}";
+        }
+
+        void WriteLevel(params string[] objects)
+        {
+            string chunks = Chunk("Street01", null);
+            foreach (string mission in new[] { "collectStamps", "survival", "aerobatics", "hitBreakables", "hitAndRun_Pigeon", "allInOne" })
+            {
+                chunks += ", " + Chunk("Intro_" + mission, mission);
+            }
+            string scene = "[{\"name\": \"Main Camera\", \"tag\": \"MainCamera\", \"components\": [{\"type\": \"Camera\"}]}, "
+                + "{\"name\": \"ChunkCollections\", \"children\": [{\"name\": \"Street\", \"components\": [{\"type\": \"ResourceChunkCollectionInfo\", \"fields\": {\"type\": \"street\"}}], \"children\": [" + chunks + "]}]}"
+                + (objects.Length > 0 ? ", " + string.Join(", ", objects) : "") + "]";
+            Directory.CreateDirectory(Path.Combine(dir, "scenes"));
+            File.WriteAllText(Path.Combine(dir, "scenes", "AmsterdamScene.scene"), scene);
+        }
+
+        Player StartPlayer()
+        {
+            player = new Player(new PlayerOptions { DataPath = Path.Combine(dir, "data"), ScenesPath = Path.Combine(dir, "scenes"), Hosts = { ["jetsbe.example"] = url }, Output = output });
+            player.Start();
+            return player;
+        }
+
+        JetsGameState GameState()
+        {
+            JetsGameState game = GameplayAccesPoint.Instance.jetsGameState;
+            Assert.True(game != null, output.ToString());
+            return game;
+        }
+
+        // Guest, Practice, Amsterdam, the stamps mission, no power-up, Play.
+        JetsGameState PlayFromGameSetup()
+        {
+            StartPlayer();
+            foreach (string line in new[] { "wait 6", "click r_BtnGuest", "wait 6", "click r_BtnCarouselLeft", "wait 3", "click ams", "wait 2", "click collectStamps", "wait 2", "click None", "wait 2", "click r_BtnPlay", "wait 3" })
+            {
+                player.Execute(line);
+            }
+            return GameState();
+        }
+
+        // Signed in as a guest, the game starts with these choices as Play in the game set-up starts it; with an
+        // opponent's session it is a challenge of a friend's.
+        JetsGameState Play(MissionType mission, PowerUpTypes powerUp = PowerUpTypes.None, GameSessionData opponent = null)
+        {
+            StartPlayer();
+            player.Execute("wait 6");
+            player.Execute("click r_BtnGuest");
+            player.Execute("wait 6");
+            UnityEngine.Object.FindObjectOfType<UserDataManager>().menuChoices = new UserMenuChoices { cityType = CityType.ams, missionType = mission, powerupType = powerUp,
+                opponentGigyaID = opponent != null ? "friend" : null, opponentGameSession = opponent };
+            UnityEngine.Object.FindObjectOfType<StateManager>().SetState<AmsterdamGameState>();
+            player.Execute("wait 3");
+            return GameState();
+        }
+
+        void WaitForGameplay(JetsGameState game)
+        {
+            for (int i = 0; i < 300 && game.missionController.GetCurrentMissionState() != MissionFlowState.gameplay; i++)
+            {
+                player.RunFrames(1);
+            }
+            Assert.Equal(MissionFlowState.gameplay, game.missionController.GetCurrentMissionState());
+        }
+
+        [Fact]
+        public void IntroPlaysThenThePlaneFliesWithTheHud()
+        {
+            WriteLevel();
+            JetsGameState game = PlayFromGameSetup();
+            Assert.Equal(MissionFlowState.intro, game.missionController.GetCurrentMissionState());
+            Assert.Contains("r_UIRoot/MissionIntroGuiState/r_TxtMissionIntro", player.Execute("screen"));
+
+            WaitForGameplay(game);
+            player.Execute("wait 1");
+            Assert.Equal(AirplaneState.flyingNormal, game.playerController.currentState);
+            float z = game.playerController.playerTransform.position.z;
+            player.Execute("wait 1");
+            Assert.True(game.playerController.playerTransform.position.z > z + 5, output.ToString());
+            Assert.Contains("r_UIRoot/HUDGuiState/r_PauseButton", player.Execute("screen"));
+        }
+
+        [Theory]
+        [InlineData(MissionType.collectStamps)]
+        [InlineData(MissionType.survival)]
+        [InlineData(MissionType.aerobatics)]
+        [InlineData(MissionType.hitBreakables)]
+        [InlineData(MissionType.hitAndRun_Pigeon)]
+        [InlineData(MissionType.allInOne)]
+        public void EachMissionStartsWithItsIntroThenGameplay(MissionType mission)
+        {
+            WriteLevel();
+            JetsGameState game = Play(mission);
+            Assert.Equal(mission, game.missionController.GetCurrentMissionType());
+            Assert.Equal(MissionFlowState.intro, game.missionController.GetCurrentMissionState());
+            WaitForGameplay(game);
+            player.Execute("wait 2");
+            Assert.Equal(AirplaneState.flyingNormal, game.playerController.currentState);
+            Assert.True(!output.ToString().Contains("[Exception]"), output.ToString());
+        }
+
+        [Fact]
+        public void MultiplierPowerUpMultipliesTheStamps()
+        {
+            WriteLevel(Pickup("stampBlue", 20));
+            JetsGameState game = Play(MissionType.collectStamps, PowerUpTypes.Multiplier);
+            WaitForGameplay(game);
+            player.Execute("click r_PowerupButtonContainer");
+            player.Execute("wait 4");
+            Assert.Equal(10, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.stampsCollected);
+        }
+
+        [Fact]
+        public void IntroSeenBeforeIsSkippedByATap()
+        {
+            WriteLevel();
+            StartPlayer();
+            PlayerPrefs.SetInt("intro_collectStamps", 1);
+            player.Dispose();
+            player = null;
+            JetsGameState game = Play(MissionType.collectStamps);
+            Assert.Equal(MissionFlowState.intro, game.missionController.GetCurrentMissionState());
+            player.Execute("tap 640 360");
+            Assert.Equal(MissionFlowState.gameplay, game.missionController.GetCurrentMissionState());
+            Assert.Equal(AirplaneState.flyingNormal, game.playerController.currentState);
+        }
+
+        [Fact]
+        public void DoubleTapBoosts()
+        {
+            WriteLevel();
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            player.Execute("wait 1");
+            // The game compares a game's first press with the origin, so the first double tap takes a third tap.
+            player.Execute("tap 640 360");
+            player.Execute("tap 640 360");
+            player.Execute("tap 640 360");
+            player.Execute("wait 0.5");
+            Assert.Equal(1, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.boostsUsed);
+            Assert.True(game.playerController.motionHandler.CheckBoostMotionBusy());
+            Assert.True(game.cameraController.GetPercentage() > 0);
+        }
+
+        [Fact]
+        public void SwipesSteerOneLaneAndTwoUpRollThePlane()
+        {
+            WriteLevel();
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            player.Execute("wait 1");
+            float x = game.playerController.motionHandler.airplaneMoveToTarget.x;
+            player.Execute("swipe 400 360 800 360");
+            player.Execute("wait 1");
+            Assert.Equal(x + GlobalGameplaySettings.Values.World.UnitSize, game.playerController.motionHandler.airplaneMoveToTarget.x);
+
+            // Two quick steps up roll the plane.
+            player.Execute("swipe 640 300 640 500");
+            player.Execute("swipe 640 300 640 500");
+            Assert.True(game.playerController.motionHandler.CheckBarrelRollBusy());
+            player.Execute("wait 1");
+            Assert.False(game.playerController.motionHandler.CheckBarrelRollBusy());
+        }
+
+        [Fact]
+        public void PauseStopsTheFlightAndContinueResumesAfterTheCountdown()
+        {
+            WriteLevel();
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            player.Execute("wait 1");
+            player.Execute("click r_PauseButton");
+            Assert.True(game.IsGameplayPaused);
+            float z = game.playerController.playerTransform.position.z;
+            player.Execute("wait 2");
+            Assert.Equal(z, game.playerController.playerTransform.position.z);
+            Assert.Contains("r_ContinueButton", player.Execute("screen"));
+
+            player.Execute("click r_ContinueButton");
+            player.Execute("wait 1.5");
+            Assert.Contains("r_CountdownTextFront \"2\"", player.Execute("screen"));
+            player.Execute("wait 3");
+            Assert.False(game.IsGameplayPaused);
+            Assert.True(game.playerController.playerTransform.position.z > z);
+        }
+
+        [Fact]
+        public void StampPickedUpCountsOnTheHud()
+        {
+            WriteLevel(Pickup("stampBlue", 20));
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            player.Execute("wait 4");
+            Assert.Equal(1, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.stampsCollected);
+            Assert.Equal(1, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore);
+            Assert.Contains("r_StampScoreLabel \"1\"", player.Execute("screen"));
+        }
+
+        [Fact]
+        public void CrashWithWingsIsRevivedAndFliesOn()
+        {
+            WriteLevel(Pickup("wing", 10), Pickup("wing", 12), Pickup("wing", 14), Pickup("wing", 16), Pickup("wing", 18), Box("Wall", "Default", false, 0, 1, 25));
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            player.Execute("wait 4");
+            Assert.Equal(0, GameplayAccesPoint.Instance.gameSessionDataController.playerLivesHandler.Lives);
+            player.Execute("click r_BtnAccept");
+            Assert.Equal(1, GameplayAccesPoint.Instance.gameSessionDataController.playerLivesHandler.Lives);
+            Assert.Equal(0, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.wingsCollected);
+            player.Execute("wait 4");
+            Assert.False(game.IsGameplayPaused);
+            Assert.Equal(AirplaneState.flyingNormal, game.playerController.currentState);
+            float z = game.playerController.playerTransform.position.z;
+            player.Execute("wait 1");
+            Assert.True(game.playerController.playerTransform.position.z > z);
+        }
+
+        [Fact]
+        public void SurvivalTimerPickupAddsTimeAndTimeUpEndsTheGame()
+        {
+            WriteLevel(Pickup("missionTimer", 20));
+            JetsGameState game = Play(MissionType.survival);
+            WaitForGameplay(game);
+            player.Execute("wait 4");
+            Assert.Equal("+5", game.guiState.hud.timeAddedLabel.text);
+            Assert.Contains("r_TimerLabel \"00:", player.Execute("screen"));
+            Assert.True(GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore > 20);
+            for (int i = 0; i < 40 && !player.Execute("screen").Contains("r_BtnDecline"); i++)
+            {
+                player.Execute("wait 1");
+            }
+            Assert.True(GameSpeedController.globalGameTime > 30);
+            player.Execute("click r_BtnDecline");
+            player.Execute("wait 2");
+            Assert.Contains("r_BtnMainMenu", player.Execute("screen"));
+        }
+
+        [Fact]
+        public void ChallengersGhostIsReplayed()
+        {
+            WriteLevel();
+            GameSessionData opponent = new GameSessionData { missionType = MissionType.collectStamps, missionCurrentScore = 7, ghostData = "p;0;1;0;1;0;0;0;0;1\np;1;1;4;1;10;0;0;0;1\n" };
+            JetsGameState game = Play(MissionType.collectStamps, PowerUpTypes.None, opponent);
+            WaitForGameplay(game);
+            player.RunFrames(15);
+            Vector3 ghost = GameObject.FindGameObjectWithTag("Ghost").transform.position;
+            Assert.InRange(ghost.x, 1f, 3f);
+            Assert.InRange(ghost.z, 2.5f, 7.5f);
+            Assert.Contains("r_P2MissionScoreLabel \"7\"", player.Execute("screen"));
+        }
+
+        [Fact]
+        public void CrashWithoutWingsEndsInGameOverAndTheSessionIsSaved()
+        {
+            WriteLevel(Box("Wall", "Default", false, 0, 1, 25));
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            player.Execute("wait 4");
+            Assert.True(game.IsGameplayPaused);
+            Assert.Contains("r_BtnDecline", player.Execute("screen"));
+            player.Execute("click r_BtnDecline");
+            player.Execute("wait 3");
+            string screen = player.Execute("screen");
+            Assert.Contains("r_BtnMainMenu", screen);
+            string saved = File.ReadAllText(Path.Combine(dir, "backend", "backend.json"));
+            var sessions = (Newtonsoft.Json.Linq.JArray)Newtonsoft.Json.Linq.JObject.Parse(saved)["Users"][0]["Sessions"];
+            Assert.Single(sessions);
+            Assert.NotEqual(0, (int)sessions[0]["GhostId"]);
+        }
+    }
+}
