@@ -332,5 +332,20 @@ namespace Jets.Tests
             Assert.Single(sessions);
             Assert.NotEqual(0, (int)sessions[0]["GhostId"]);
         }
+    
+        [Fact]
+        public void PausedGameLeftForTheMainMenu()
+        {
+            WriteLevel();
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            player.Execute("click r_PauseButton");
+            player.Execute("click r_MainMenuButton");
+            player.Execute("wait 1");
+            player.Execute("click r_Btn_Accept");
+            player.Execute("wait 6");
+            Assert.Contains("r_UIRoot/MainMenuState", player.Execute("screen"));
+            Assert.Null(GameplayAccesPoint.Instance.jetsGameState);
+        }
     }
 }
