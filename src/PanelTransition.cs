@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using UnityEngine.UI;
+using static UnityEngine.Object;
 
 /// <summary>
 /// Transition that shows a shared canvas named r_TransitionCanvas with both player names,
