@@ -47,6 +47,7 @@ public class GigyaCommunicator : BaseManager
 		name = typeof(GigyaCommunicator).ToString();
 		internetChecker = new InternetConnectivityChecker(this);
 		pictureLoader = new PictureUrlLoader(this);
+		pictureLoader.onPictureLoaded += onProfilePictureLoaded;
 		bindingClass = new AndroidBinding();
 		
 		// Runs after bindingClass is created. It sets IsInitWithKey, which every public request
