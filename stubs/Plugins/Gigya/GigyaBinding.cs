@@ -34,6 +34,7 @@ internal static class GigyaBinding
     static string file;
     static State state;
     static string signedIn;
+    static bool cancelNextLogin;
 
     [RuntimeInitializeOnLoadMethod]
     static void Register()
@@ -41,6 +42,7 @@ internal static class GigyaBinding
         file = Path.Combine(EngineHost.Options.DataPath, "gigya.json");
         state = File.Exists(file) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(file)) : new State();
         signedIn = null;
+        cancelNextLogin = false;
         EngineHost.RegisterJavaClass("nl.jaltevex.binding.GigyaBinding", Call);
     }
 
@@ -124,15 +126,24 @@ internal static class GigyaBinding
         return null;
     }
 
-    // The first provider named is the one picked; with none to pick from, the person can only cancel.
+    // Test-only: the person cancels the next login dialog. Nothing in the game or the player calls it.
+    internal static void TestOnlyCancelNextLogin()
+    {
+        cancelNextLogin = true;
+    }
+
+    // The first provider named is the one picked (none named: any, so Facebook).
     static void Login(string providers)
     {
-        string provider = (providers ?? "").Split(',')[0].Trim().ToLowerInvariant();
-        if (provider.Length == 0)
+        if (cancelNextLogin)
         {
+            cancelNextLogin = false;
             Reply("OnLoginFailed", Canceled);
             return;
         }
+        string provider = (providers ?? "").Split(',')[0].Trim().ToLowerInvariant();
+        if (provider.Length == 0)
+            provider = "facebook";
         string user = string.IsNullOrEmpty(EngineHost.Options.User) ? provider : EngineHost.Options.User;
         Account account;
         if (!state.Users.TryGetValue(user, out account))
