@@ -169,7 +169,7 @@ internal static class GigyaBinding
     {
         return new JObject(
             new JProperty("UID", account.SiteUID ?? account.UID),
-            new JProperty("isSiteUID", self ? account.SiteUID != null : true),
+            new JProperty("isSiteUID", !self || account.SiteUID != null),
             new JProperty("nickname", user),
             new JProperty("firstName", user),
             new JProperty("photoURL", "http://pictures.signin.example/" + Uri.EscapeDataString(user) + ".png"),
