@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityPlayer;
+using Xunit;
+
+namespace Jets.Tests
+{
+    // The game's lookups by name and its stored settings, on the engine stand-in.
+    public class HelperTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "jets-helpers-" + Guid.NewGuid().ToString("N"));
+
+        Player Start()
+        {
+            var player = new Player(new PlayerOptions { DataPath = dir, ResourcesPath = dir, Output = new StringWriter() });
+            player.Start();
+            return player;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            return go;
+        }
+
+        [Fact]
+        public void ChildIsFoundByNameUnderInactiveParentsDepthFirst()
+        {
+            using (Start())
+            {
+                var root = new GameObject("r_Root");
+                var hidden = Child(root, "r_Hidden");
+                hidden.SetActive(false);
+                Child(Child(hidden, "r_Row"), "r_Label").AddComponent<Text>().text = "deep, first subtree";
+                Child(root, "r_Label").AddComponent<Text>().text = "shallow, second subtree";
+
+                Assert.Equal("deep, first subtree", UGuiHelper.GetComponentInChild<Text>(root, "r_Label").text);
+                Assert.Null(UGuiHelper.GetComponentInChild<Text>(root, "r_Root"));
+                Assert.Null(UGuiHelper.GetComponentInChild<Text>(root, "r_Missing"));
+            }
+        }
+
+        [Fact]
+        public void SettingsAreStoredEncryptedAndReadBackAfterARestart()
+        {
+            string xml;
+            using (Player player = Start())
+            {
+                GlobalGameplaySettings.Values = new GlobalGameplaySettings();
+                GlobalGameplaySettings.Values.IAP.SmallWingsPackAmount = 123;
+                xml = GlobalGameplaySettings.GetXML();
+                GlobalGameplaySettings.StoreToDisk(xml);
+                Assert.DoesNotContain("SmallWingsPackAmount", PlayerPrefs.GetString("GlobalGameplaySettings"));
+                player.Execute("quit");
+            }
+            using (Start())
+            {
+                GlobalGameplaySettings.Values = new GlobalGameplaySettings();
+                string stored = GlobalGameplaySettings.LoadFromDisk();
+                Assert.Equal(xml, stored);
+                GlobalGameplaySettings.SetXML(stored);
+                Assert.Equal(123, GlobalGameplaySettings.Values.IAP.SmallWingsPackAmount);
+
+                PlayerPrefs.SetString("GlobalGameplaySettings", "not what StoreToDisk wrote");
+                Assert.Null(GlobalGameplaySettings.LoadFromDisk());
+                Assert.Throws<InvalidOperationException>(() => GlobalGameplaySettings.SetXML("<GlobalGameplaySettings>"));
+                Assert.Equal(123, GlobalGameplaySettings.Values.IAP.SmallWingsPackAmount);
+                GlobalGameplaySettings.Values = new GlobalGameplaySettings();
+            }
+        }
+    }
+}
