@@ -50,8 +50,9 @@ public static class GeometryCreator
             case PrimitiveType.Sphere:
                 return Lathe(Arc(Vector2.zero, 0.5f, -90f, 90f), Segments, 0f);
             default:
-                List<Vector2> capsule = new List<Vector2>(Arc(new Vector2(0f, -0.25f), 0.25f, -90f, 0f));
-                capsule.AddRange(Arc(new Vector2(0f, 0.25f), 0.25f, 0f, 90f));
+                // As Unity's capsule: 1 wide and 2 high.
+                List<Vector2> capsule = new List<Vector2>(Arc(new Vector2(0f, -0.5f), 0.5f, -90f, 0f));
+                capsule.AddRange(Arc(new Vector2(0f, 0.5f), 0.5f, 0f, 90f));
                 return Lathe(capsule.ToArray(), Segments, 0f);
         }
     }
