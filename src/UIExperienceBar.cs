@@ -83,7 +83,7 @@ public partial class UIExperienceBar : MonoBehaviour {
         }
     }
     
-    public void SetData(MissionData currentData, UnlockOverlayGuiState unlockGuiState, bool useIntro) {
+    public void SetData(MissionData currentData, UnlockOverlayGuiState unlockGuiState, bool useIntro = true) {
         if(!initialized || currentData == null || currentData.mission == MissionType.undefined) {
             return;
         }
