@@ -5,8 +5,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Offer to fly on after the last life is lost, paid in wings: WingsNeededForRevive for the first
-/// revive of a game, WingsIncreaseForRevive more for each next one. The listener hears the choice;
-/// declining, or letting the countdown run out, ends the game.
+/// revive of a game, WingsIncreaseForRevive more for each next one. Declining, or letting the
+/// countdown run out, answers no.
 /// </summary>
 public class ReviveGuiState : GuiState
 {
@@ -131,12 +131,6 @@ public class ReviveGuiState : GuiState
 		if (listener != null)
 		{
 			listener(revived);
-		}
-
-		IngameGuiState ingameGui = ParentState as IngameGuiState;
-		if (!revived && ingameGui != null)
-		{
-			ingameGui.GameOver();
 		}
 	}
 }
