@@ -53,7 +53,14 @@ namespace JetsBackend
                 {
                     return;
                 }
-                Answer(context);
+                try
+                {
+                    Answer(context);
+                }
+                catch (Exception)
+                {
+                    // The client went away or the server was stopped while answering.
+                }
             }
         }
 

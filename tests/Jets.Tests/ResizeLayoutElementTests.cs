@@ -26,6 +26,7 @@ namespace Jets.Tests
             using (Player player = new Player(new PlayerOptions { DataPath = dir, Output = new StringWriter() }))
             {
                 player.Start();
+                player.Execute("wait 1");
                 GameObject list = new GameObject("List", typeof(RectTransform));
                 new GameObject("Content", typeof(RectTransform)).transform.SetParent(list.transform);
                 GameObject row = new GameObject("Row", typeof(RectTransform), typeof(LayoutElement));

@@ -18,14 +18,13 @@ namespace Jets.Tests
         {
             var player = new Player(new PlayerOptions { DataPath = dir, User = user, Output = new StringWriter() });
             player.Start();
+            player.Execute("wait 1");
             return player;
         }
 
         GigyaCommunicator Communicator()
         {
-            var communicator = new GameObject("Managers").AddComponent<GigyaCommunicator>();
-            communicator.Startup(null);
-            return communicator;
+            return UnityEngine.Object.FindObjectOfType<GigyaCommunicator>();
         }
 
         void OnUser(bool succesfull, string status, GigyaUser user, GigyaLoginPlatform platform)

@@ -39,20 +39,13 @@ namespace Jets.Tests
         }
 
         /// <summary>
-        /// A run of the game signed in as this device's guest: the managers the start made, or else made here.
+        /// A run of the game signed in as this device's guest, through the managers the start made.
         /// </summary>
         UserDataManager StartAsGuest()
         {
             player = new Player(new PlayerOptions { DataPath = Path.Combine(dir, "data"), Hosts = { ["jetsbe.example"] = url }, Output = new StringWriter() });
             player.Start();
-            if (UnityEngine.Object.FindObjectOfType<UserDataManager>() == null)
-            {
-                GameObject managers = new GameObject("ManagersSystem");
-                managers.AddComponent<BackendManager>();
-                managers.AddComponent<UserDataManager>();
-                managers.AddComponent<ManagersSystem>();
-                player.RunFrames(1);
-            }
+            player.Execute("wait 2");
             UserDataManager userManager = UnityEngine.Object.FindObjectOfType<UserDataManager>();
             userManager.RetryUserLogin();
             player.RunFrames(2);
