@@ -237,9 +237,8 @@ public class JetsGameState : GameState
     }
 
     /// <summary>
-    /// The lives are up: the flight so far becomes the session's ghost, and gameplay pauses while
-    /// the revive popup is open. When it closes, a revive (which gives a life back) resumes play,
-    /// else the game is over.
+    /// The lives are up: gameplay pauses while the revive popup is open. When it closes, a revive
+    /// (which gives a life back) resumes play, else the game is over.
     /// </summary>
     private void OnLivesUp()
     {
@@ -248,7 +247,6 @@ public class JetsGameState : GameState
             return;
         }
 
-        gameSessionDataController.playerGameSession.ghostData = playerController.ghostRecordHandler.GetGhostData();
         if (guiState.revivePopup == null)
         {
             GameOver();
@@ -272,17 +270,21 @@ public class JetsGameState : GameState
         {
             ResumeGameplay(false);
         }
-        else if (guiState.hud.Activated && !guiState.hud.IsTogglingActivate)
+        else
         {
-            // Unless the popup ended the game itself, which takes the HUD down.
             GameOver();
         }
     }
 
+    /// <summary>
+    /// The session gets the player's flight as its ghost before the game-over screen hands it on.
+    /// </summary>
     private void GameOver()
     {
         isGameOver = true;
-        AnalyticsHelper.HandleSession(gameSessionDataController.playerGameSession);
+        GameSessionData session = gameSessionDataController.playerGameSession;
+        session.ghostData = playerController.ghostRecordHandler.GetGhostData();
+        AnalyticsHelper.HandleSession(session);
         guiState.GameOver();
     }
 }
