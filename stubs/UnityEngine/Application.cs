@@ -246,10 +246,10 @@ namespace UnityEngine
         public static float GetAxisRaw(string axisName) { return axisName == "Fire1" && GetMouseButton(0) ? 1f : 0f; }
     }
 
-    // The layer table of the names the game uses, beside Unity's built-in ones.
+    // The layer table of the names the game uses, beside Unity's built-in ones; Pickups is 17, where WorldSpawnController puts them.
     public struct LayerMask
     {
-        private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Environment_Props", "Environment_Chunks", "ControllerTrigger", "Pickups", null, "LoadingScene" };
+        private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Environment_Props", "Environment_Chunks", "ControllerTrigger", null, null, "LoadingScene", null, null, null, "Pickups" };
         private int mask;
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
