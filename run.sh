@@ -6,6 +6,10 @@ cd "$(dirname "$0")"
 port="${JETS_BACKEND_PORT:-5080}"
 dotnet build -v q -nologo stubs/JetsBackend >&2
 dotnet build -v q -nologo stubs/UnityPlayer >&2
+if (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; then
+    echo "port $port is already in use: set JETS_BACKEND_PORT to a free one" >&2
+    exit 1
+fi
 dotnet stubs/JetsBackend/bin/Debug/net10.0/JetsBackend.dll --port "$port" ${JETS_BACKEND_DATA:+--data "$JETS_BACKEND_DATA"} </dev/null >&2 &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
