@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Jets.Tests
 {
-    // The game's lookups by name and its stored settings, on the engine stand-in.
+    // The game's lookups by name, its stored settings and its dictionary, on the engine stand-in.
     public class HelperTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "jets-helpers-" + Guid.NewGuid().ToString("N"));
@@ -74,6 +74,24 @@ namespace Jets.Tests
                 Assert.Throws<InvalidOperationException>(() => GlobalGameplaySettings.SetXML("<GlobalGameplaySettings>"));
                 Assert.Equal(123, GlobalGameplaySettings.Values.IAP.SmallWingsPackAmount);
                 GlobalGameplaySettings.Values = new GlobalGameplaySettings();
+            }
+        }
+
+        [Fact]
+        public void DictionaryXmlIsReadIntoStringDataDictionaryWithPlatformTexts()
+        {
+            string file = Path.Combine(dir, "Data", "English.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<StringDataDictionary><StringData><Name>English</Name><Children>"
+                + "<StringData><Key>Hello</Key><Text>Hello, pilot</Text></StringData>"
+                + "<StringData><Name>Menu</Name><Children><StringData><Key>Play</Key><Text>Play</Text><Android>Tap to play</Android></StringData></Children></StringData>"
+                + "</Children></StringData></StringDataDictionary>");
+            using (Start())
+            {
+                StringDataDictionary dictionary = DictionaryHelper.LoadFromResources(SystemLanguage.English, RuntimePlatform.Android);
+                Assert.Equal("Hello, pilot", DictionaryHelper.GetText(dictionary, "Hello"));
+                Assert.Equal("Tap to play", DictionaryHelper.GetText(dictionary, "Menu.Play"));
+                Assert.Equal(string.Empty, DictionaryHelper.GetText(dictionary, "Missing", false));
             }
         }
     }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using JalteVex.Garvavik;
+using UnityPlayer;
 using Xunit;
 
 namespace Jets.Tests
@@ -28,8 +30,41 @@ namespace Jets.Tests
         public void DecodeComplete() { calls.Add("DecodeComplete"); }
     }
 
-    public class PersistenceTests
+    public class PersistenceTests : IDisposable
     {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "jets-persist-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+        }
+
+        // A run of the game from its start, offline: the managers' prefab brings the SavegameManager.
+        SavegameManager StartGame(Player player)
+        {
+            player.Start();
+            return GameplayAccesPoint.Instance.saveManager;
+        }
+
+        [Fact]
+        public void GhostSavedThroughSavegameManagerLoadsBackAfterARestart()
+        {
+            Type[] includedTypes = new Type[0];
+            using (Player player = new Player(new PlayerOptions { DataPath = dir, Output = new StringWriter() }))
+            {
+                StartGame(player).SaveGhostData(new GhostSaveData { ghostData = "0,1.5,2;1,1.75,2.5" }, includedTypes);
+                player.Execute("quit");
+            }
+            using (Player player = new Player(new PlayerOptions { DataPath = dir, Output = new StringWriter() }))
+            {
+                SavegameManager manager = StartGame(player);
+                Assert.Equal("0,1.5,2;1,1.75,2.5", manager.LoadGhostData(includedTypes).ghostData);
+                manager.DeleteGhostData();
+                Assert.Null(manager.LoadGhostData(includedTypes));
+            }
+        }
+
         // The decoder finds types by their full name, as in the game's single script assembly;
         // the test's own types live in this assembly, so the name is resolved here.
         static Assembly ResolveTestType(object sender, ResolveEventArgs args)
