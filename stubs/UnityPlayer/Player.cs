@@ -154,11 +154,11 @@ namespace UnityPlayer
             RunFrames(1);
         }
 
-        // The first active object of that name (or path end) whose control can be used; else says why none can.
+        // The first object on screen of that name (or path end) whose control can be used; else says why none can.
         private void Use<T>(string name, string what, Action<T> act) where T : Selectable
         {
             GameObject first = null;
-            foreach (GameObject go in Shown(false))
+            foreach (GameObject go in Shown(true))
             {
                 string path = PathOf(go);
                 if (path != name && !path.EndsWith("/" + name))
@@ -172,7 +172,7 @@ namespace UnityPlayer
                 }
             }
             if (first == null)
-                output.WriteLine("No active object named " + name);
+                output.WriteLine("Nothing on screen named " + name);
             else if (first.GetComponent<T>() == null)
                 output.WriteLine(name + " has no " + what);
             else
