@@ -334,6 +334,26 @@ namespace Jets.Tests
         }
     
         [Fact]
+        public void PlayAgainAfterGameOverOpensTheGameSetupWithTheSameCityAndMission()
+        {
+            WriteLevel(Box("Wall", "Default", false, 0, 1, 25));
+            JetsGameState game = PlayFromGameSetup();
+            WaitForGameplay(game);
+            player.Execute("wait 4");
+            player.Execute("click r_BtnDecline");
+            player.Execute("wait 5");
+            Assert.Equal("", player.Execute("click r_BtnPlayAgain"));
+            player.Execute("wait 6");
+
+            // The city and the mission are picked again as they were; the power-up, used up, is chosen anew.
+            string screen = player.Execute("screen");
+            Assert.Contains("r_SelectionStackElement_2/r_TxtChoice \"Amsterdam\"", screen);
+            Assert.Contains("r_SelectionStackElement_3/r_TxtChoice \"Stamp collector\"", screen);
+            Assert.Contains("r_CarouselContainer/None [Button]", screen);
+            Assert.Equal(MissionType.collectStamps, UnityEngine.Object.FindObjectOfType<UserDataManager>().menuChoices.missionType);
+        }
+
+        [Fact]
         public void PausedGameLeftForTheMainMenu()
         {
             WriteLevel();

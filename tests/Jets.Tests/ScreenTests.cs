@@ -10,8 +10,8 @@ using Xunit;
 namespace Jets.Tests
 {
     /// <summary>
-    /// The revive popup, the shop and the single-player game over, played through the game from its start, with the server
-    /// stand-in in this process on a free port that the game's backend host points at.
+    /// The shop, played through the game from its start, with the server stand-in in this process on a free port that the
+    /// game's backend host points at. (The revive popup and the single-player game over are played in GameSceneTests.)
     /// </summary>
     public class ScreenTests : IDisposable
     {
