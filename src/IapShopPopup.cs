@@ -128,7 +128,7 @@ public class IapShopPopup : BasePopup
 		Text priceText = UGuiHelper.GetComponentInChild<Text>(pack, "r_TxtPrice");
 		if (priceText != null)
 		{
-			priceText.text = item.isoCurrencySymbol + " " + item.priceInLocalCurrency.ToString("0.00");
+			priceText.text = (item.isoCurrencySymbol + " " + item.priceInLocalCurrency.ToString("0.00")).Trim();
 		}
 
 		UGuiHelper.AddOnClickListener<PurchasableItem>(pack, new UIEvent<PurchasableItem>(BuyClicked), item, "ButtonBlue");
