@@ -4,7 +4,7 @@ using System;
 /// XP of one mission: the level, the XP and the bounds of the current level.
 /// </summary>
 [Serializable]
-public class ExperienceData
+public struct ExperienceData
 {
     public int Level;
     public int XP;
