@@ -42,14 +42,14 @@ namespace Jets.Tests
             Directory.Delete(dir, true);
         }
 
-        // A chunk of 40 units along z, an intro chunk when a mission is given.
-        static string Chunk(string name, string mission)
+        // A chunk of 40 units along z, an intro chunk when a mission is given; extra adds children (its layouts).
+        static string Chunk(string name, string mission, string extra = "")
         {
             string info = mission == null ? "{\"placement\": \"repeat\"}" : "{\"missionType\": \"" + mission + "\", \"placement\": \"intro\"}";
             string intro = mission == null ? "" : ", {\"name\": \"Mission\"}, {\"name\": \"IntroCamera\", \"components\": [{\"type\": \"Camera\"}]}";
             return "{\"name\": \"" + name + "\", \"components\": [{\"type\": \"ResourceChunkInfo\", \"fields\": " + info + "}], \"children\": ["
                 + "{\"name\": \"Snappoints\", \"children\": [{\"name\": \"SnappointStart\"}, {\"name\": \"SnappointEnd\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": 0, \"y\": 0, \"z\": 40}}}]}]}"
-                + intro + "]}";
+                + intro + extra + "]}";
         }
 
         static string Box(string name, string layer, bool trigger, float x, float y, float z, string extra = "")
@@ -67,7 +67,13 @@ namespace Jets.Tests
 
         void WriteLevel(params string[] objects)
         {
-            string chunks = Chunk("Street01", null);
+            WriteLevelWithStreet("", objects);
+        }
+
+        // The street chunk with children of its own, such as a layout whose spawnpoints the world fills.
+        void WriteLevelWithStreet(string street, params string[] objects)
+        {
+            string chunks = Chunk("Street01", null, street);
             foreach (string mission in new[] { "collectStamps", "survival", "aerobatics", "hitBreakables", "hitAndRun_Pigeon", "allInOne" })
             {
                 chunks += ", " + Chunk("Intro_" + mission, mission);
@@ -165,6 +171,22 @@ namespace Jets.Tests
         }
 
         [Fact]
+        public void AllInOneBarrelRollsScoreUnderItsOverlayAndTheSecondInARowShowsTheComboPopup()
+        {
+            WriteLevel();
+            JetsGameState game = Play(MissionType.allInOne);
+            WaitForGameplay(game);
+            Assert.Equal(game.guiState.hud.transform, GameObject.Find("r_AllInOneOverlay(Clone)").transform.parent);
+            // With nothing in the level to aim at, the objective is a barrel roll: two quick steps up (then back down).
+            foreach (string line in new[] { "swipe 640 300 640 500", "swipe 640 300 640 500", "wait 1", "swipe 640 500 640 300", "swipe 640 500 640 300", "wait 1", "swipe 640 300 640 500", "swipe 640 300 640 500" })
+            {
+                player.Execute(line);
+            }
+            Assert.Equal(2, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore);
+            Assert.Contains("r_UIRoot/r_MissionIncentivePopup(Clone)/r_TxtMissionIncentive \"Done!\"", player.Execute("screen"));
+        }
+
+        [Fact]
         public void MultiplierPowerUpMultipliesTheStamps()
         {
             WriteLevel(Pickup("stampBlue", 20));
@@ -173,6 +195,37 @@ namespace Jets.Tests
             player.Execute("click r_PowerupButtonContainer");
             player.Execute("wait 4");
             Assert.Equal(10, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.stampsCollected);
+        }
+
+        [Fact]
+        public void ShieldTakesTheCrashAndTheFlightGoesOn()
+        {
+            WriteLevel(Box("Wall", "Default", false, 0, 1, 25));
+            JetsGameState game = Play(MissionType.collectStamps, PowerUpTypes.Shield);
+            WaitForGameplay(game);
+            player.Execute("click r_PowerupButtonContainer");
+            Assert.True(GameObject.Find("r_SoapBubble(Clone)").GetComponentInChildren<Renderer>().enabled);
+            player.Execute("wait 4");
+            Assert.Equal(1, GameplayAccesPoint.Instance.gameSessionDataController.playerLivesHandler.Lives);
+            Assert.False(game.IsGameplayPaused);
+            Assert.DoesNotContain("ReviveGuiState", player.Execute("screen"));
+            Assert.Equal(AirplaneState.flyingNormal, game.playerController.currentState);
+        }
+
+        [Fact]
+        public void MagnetPullsTheStampsOfTheNextLane()
+        {
+            // The street's layout spawns a stamp two lanes aside, from the stamp under ResourcePickups.
+            string spawnpoint = "{\"name\": \"Spawnpoint\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": 4, \"y\": 1, \"z\": 20}}}, "
+                + "{\"type\": \"PickupSpawnPointInfo\", \"fields\": {\"classification\": \"stampBlue\"}}]}";
+            WriteLevelWithStreet(", {\"name\": \"Layouts\", \"children\": [{\"name\": \"Layout1\", \"children\": [{\"name\": \"Pickups\", \"children\": [" + spawnpoint + "]}]}]}",
+                "{\"name\": \"ResourcePickups\", \"children\": [" + Pickup("stampBlue", 0) + "]}");
+            JetsGameState game = Play(MissionType.collectStamps, PowerUpTypes.CoinMagnet);
+            WaitForGameplay(game);
+            player.Execute("click r_PowerupButtonContainer");
+            Assert.True(GameObject.Find("r_VacuumVisual(Clone)").activeSelf);
+            player.Execute("wait 8");
+            Assert.True(GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.stampsCollected > 0, output.ToString());
         }
 
         [Fact]
@@ -333,6 +386,35 @@ namespace Jets.Tests
             Assert.NotEqual(0, (int)sessions[0]["GhostId"]);
         }
     
+        [Fact]
+        public void FirstLevelGainedAtGameOverFillsTheBarAndUnlocksTheNextMission()
+        {
+            // A hundred stamps in a row give the stamps mission its first level (100 XP), then the wall ends the flight.
+            string[] level = new string[101];
+            for (int i = 0; i < 100; i++)
+            {
+                level[i] = Pickup("stampBlue", 10 + i);
+            }
+            level[100] = Box("Wall", "Default", false, 0, 1, 120);
+            WriteLevel(level);
+            JetsGameState game = PlayFromGameSetup();
+            WaitForGameplay(game);
+            for (int i = 0; i < 30 && !player.Execute("screen").Contains("r_BtnDecline"); i++)
+            {
+                player.Execute("wait 1");
+            }
+            player.Execute("click r_BtnDecline");
+            string screen = "";
+            for (int i = 0; i < 20 && !screen.Contains("UnlockOverlayGuiState"); i++)
+            {
+                player.Execute("wait 1");
+                screen = player.Execute("screen");
+            }
+            Assert.Contains("r_UIRoot/UnlockOverlayGuiState/r_TxtTitle \"New mission unlocked!\"", screen);
+            Assert.Contains("r_UIRoot/UnlockOverlayGuiState/r_TxtSubtitle \"Pigeon chase\"", screen);
+            Assert.Contains("r_ExperienceBar/r_TxtLowLevel \"1\"", screen);
+        }
+
         [Fact]
         public void PlayAgainAfterGameOverOpensTheGameSetupWithTheSameCityAndMission()
         {
