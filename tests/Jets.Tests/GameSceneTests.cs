@@ -20,6 +20,7 @@ namespace Jets.Tests
         readonly BackendServer server;
         readonly string url;
         Player player;
+        string streetContent = "";
 
         public GameSceneTests()
         {
@@ -42,14 +43,14 @@ namespace Jets.Tests
             Directory.Delete(dir, true);
         }
 
-        // A chunk of 40 units along z, an intro chunk when a mission is given.
-        static string Chunk(string name, string mission)
+        // A chunk of 40 units along z, an intro chunk when a mission is given; content adds children.
+        static string Chunk(string name, string mission, string content = "")
         {
             string info = mission == null ? "{\"placement\": \"repeat\"}" : "{\"missionType\": \"" + mission + "\", \"placement\": \"intro\"}";
             string intro = mission == null ? "" : ", {\"name\": \"Mission\"}, {\"name\": \"IntroCamera\", \"components\": [{\"type\": \"Camera\"}]}";
             return "{\"name\": \"" + name + "\", \"components\": [{\"type\": \"ResourceChunkInfo\", \"fields\": " + info + "}], \"children\": ["
                 + "{\"name\": \"Snappoints\", \"children\": [{\"name\": \"SnappointStart\"}, {\"name\": \"SnappointEnd\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": 0, \"y\": 0, \"z\": 40}}}]}]}"
-                + intro + "]}";
+                + intro + content + "]}";
         }
 
         static string Box(string name, string layer, bool trigger, float x, float y, float z, string extra = "")
@@ -67,7 +68,7 @@ namespace Jets.Tests
 
         void WriteLevel(params string[] objects)
         {
-            string chunks = Chunk("Street01", null);
+            string chunks = Chunk("Street01", null, streetContent);
             foreach (string mission in new[] { "collectStamps", "survival", "aerobatics", "hitBreakables", "hitAndRun_Pigeon", "allInOne" })
             {
                 chunks += ", " + Chunk("Intro_" + mission, mission);
@@ -298,6 +299,38 @@ namespace Jets.Tests
             player.Execute("click r_BtnDecline");
             player.Execute("wait 2");
             Assert.Contains("r_BtnMainMenu", player.Execute("screen"));
+        }
+
+        // The sound that the chunk's listener named Bell plays, while it lasts.
+        static AudioSource BellSound()
+        {
+            foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+            {
+                if (source.transform.parent != null && source.transform.parent.name == "Bell")
+                {
+                    return source;
+                }
+            }
+            return null;
+        }
+
+        [Fact]
+        public void FlyingThroughAChunksEventTriggerPlaysItsListenersSound()
+        {
+            streetContent = ", " + Box("BellTrigger", "Default", true, 0, 1, 10, ", {\"type\": \"WorldTriggerDispatcher\", \"fields\": {\"EventKey\": \"Bell\"}}")
+                + ", {\"name\": \"Bell\", \"components\": [{\"type\": \"AudioEventListener\", \"fields\": {\"EventKeys\": [\"Bell\"], \"AudioData\": {\"name\": \"BellRing\", \"volume\": 1, \"pitch\": 1}}}]}";
+            WriteLevel();
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            Assert.Null(BellSound());
+            for (int i = 0; i < 300 && BellSound() == null; i++)
+            {
+                player.RunFrames(1);
+            }
+            AudioSource bell = BellSound();
+            Assert.NotNull(bell);
+            Assert.EndsWith("BellRing", bell.clip.name);
+            Assert.InRange(game.playerController.playerTransform.position.z, 49f, 52f);
         }
 
         [Fact]
