@@ -36,8 +36,14 @@ namespace UnityEngine
             }
         }
 
-        // Nothing is projected: world and screen coincide.
-        public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
+        // The point's pixel on the screen (origin bottom left) and, as z, its depth in front of the camera along its forward.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float half = isOrthoGraphic ? orthographicSize : p.z * System.MathF.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
+            float aspect = (float)Screen.width / Screen.height;
+            return new Vector3(Screen.width / 2f * (1f + p.x / (half * aspect)), Screen.height / 2f * (1f + p.y / half), p.z);
+        }
     }
 
     public class Renderer : Component

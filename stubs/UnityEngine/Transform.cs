@@ -9,18 +9,22 @@ namespace UnityEngine
     {
         [NonSerialized] internal Transform parentValue;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
-        private Vector3 localPositionValue;
+        private protected Vector3 localPositionValue;
         private Quaternion localRotationValue = Quaternion.identity;
-        private Vector3 localScaleValue = Vector3.one;
+        private protected Vector3 localScaleValue = Vector3.one;
 
-        public Vector3 localPosition { get { return localPositionValue; } set { localPositionValue = value; } }
+        public Vector3 localPosition { get { Drive(); return localPositionValue; } set { localPositionValue = value; } }
         public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; } }
-        public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; } }
+        public Vector3 localScale { get { Drive(); return localScaleValue; } set { localScaleValue = value; } }
+
+        // Brings what the engine keeps in place itself (a root canvas over the screen) up to date before it is read.
+        internal virtual void Drive() { }
 
         public Matrix4x4 localToWorldMatrix
         {
             get
             {
+                Drive();
                 Matrix4x4 local = Matrix4x4.TRS(localPositionValue, localRotationValue, localScaleValue);
                 return parentValue == null ? local : parentValue.localToWorldMatrix * local;
             }
@@ -28,7 +32,7 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return parentValue == null ? localPositionValue : parentValue.localToWorldMatrix.MultiplyPoint(localPositionValue); }
+            get { return parentValue == null ? localPosition : parentValue.localToWorldMatrix.MultiplyPoint(localPositionValue); }
             set { localPositionValue = parentValue == null ? value : parentValue.localToWorldMatrix.inverse.MultiplyPoint(value); }
         }
 
@@ -47,8 +51,8 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 s = parentValue == null ? Vector3.one : parentValue.lossyScale;
-                return new Vector3(s.x * localScaleValue.x, s.y * localScaleValue.y, s.z * localScaleValue.z);
+                Vector3 s = parentValue == null ? Vector3.one : parentValue.lossyScale, l = localScale;
+                return new Vector3(s.x * l.x, s.y * l.y, s.z * l.z);
             }
         }
 
@@ -149,7 +153,22 @@ namespace UnityEngine
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+        private Vector2 sizeDeltaValue = new Vector2(100f, 100f);
+
+        public Vector2 sizeDelta { get { Drive(); return sizeDeltaValue; } set { sizeDeltaValue = value; } }
+
+        // An enabled root canvas covers the screen, as Unity keeps a ScreenSpaceOverlay canvas: its centre at the screen's
+        // centre, the screen's size in canvas units, so world positions of the UI are screen pixels.
+        internal override void Drive()
+        {
+            Canvas canvas = parentValue == null ? go.GetComponent<Canvas>() : null;
+            if (canvas == null || !canvas.enabled)
+                return;
+            float s = canvas.scaleFactor;
+            localPositionValue = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            localScaleValue = new Vector3(s, s, s);
+            sizeDeltaValue = new Vector2(Screen.width / s, Screen.height / s);
+        }
 
         public Vector2 anchoredPosition
         {
@@ -211,7 +230,7 @@ namespace UnityEngine
 
     public class RectTransformUtility
     {
-        // Screen space is the canvas plane here: the point keeps its x and y at the rect's depth.
+        // Without a camera (an overlay canvas) world positions are screen pixels: the point keeps its x and y at the rect's depth.
         public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
         {
             worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
