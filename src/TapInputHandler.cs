@@ -77,8 +77,6 @@ public class TapInputHandler {
             if (firstTapDownAllowed) {                       
                Vector3 mousePos3D = mousePos;
 
-               // The y is mirrored to a top-left origin to match the HUD rects.
-               mousePos3D.y = Screen.height - mousePos3D.y;
                foreach (Rect r in nonTouchLocations) {
                   if (r.Contains(mousePos3D)) {
                      firstTapDownAllowed = false;
