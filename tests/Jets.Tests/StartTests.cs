@@ -64,6 +64,24 @@ namespace Jets.Tests
         }
 
         [Fact]
+        public void CarouselItemClickedOnTheRightComesIntoFocusAndOpensItsMode()
+        {
+            using (Player player = StartAsGuest())
+            {
+                // Practice is in focus and Versus stands on its right.
+                player.Execute("click r_BtnCarouselCenter");
+                player.Execute("wait 1");
+                Assert.Contains("r_TxtModeDescription \"Versus\"", player.Execute("screen"));
+                // In focus, Versus signs the guest in, then opens the friends to challenge.
+                player.Execute("click r_BtnCarouselCenter");
+                player.Execute("wait 3");
+                player.Execute("click r_BtnCarouselCenter");
+                player.Execute("wait 3");
+                Assert.Contains("r_UIRoot/FriendSelectGuiState/r_Select a friend \"Select a friend\"", player.Execute("screen"));
+            }
+        }
+
+        [Fact]
         public void MusicSwitchedOffInTheSettingsStaysOffAfterARestart()
         {
             using (Player player = StartAsGuest())
