@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
@@ -146,13 +147,27 @@ public class UserDataManager : BaseManager
     }
 
     /// <summary>
-    /// Without any user data yet, the login screen is told so and offers offline mode.
+    /// Without any user data yet, the login screen is told so and offers offline mode; during
+    /// start-up, once EntryState has moved on to it.
     /// </summary>
     void OnUserDataFailed()
     {
         if (!receivedUserData)
         {
-            ManagerSystem.Get<StateManager>().SetStateWithData<LoginState>(UNABLE_TO_RECEIVE_USERDATA);
+            StartCoroutine(TellLoginStateNoUserData());
+        }
+    }
+
+    IEnumerator TellLoginStateNoUserData()
+    {
+        StateManager stateManager = ManagerSystem.Get<StateManager>();
+        while (stateManager.State != null && stateManager.State.CurrentChild is EntryState)
+        {
+            yield return null;
+        }
+        if (!receivedUserData)
+        {
+            stateManager.SetStateWithData<LoginState>(UNABLE_TO_RECEIVE_USERDATA);
         }
     }
 

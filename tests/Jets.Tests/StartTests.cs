@@ -63,6 +63,24 @@ namespace Jets.Tests
             Assert.DoesNotContain("[Exception]", output.ToString());
         }
 
+        // With the server down, start-up waits out its 5 s for the settings before the login screen offers offline play.
+        [Fact]
+        public void WithTheServerDownPlayOfflineAfterStartUpsTimeoutStaysInTheMainMenu()
+        {
+            server.Dispose();
+            using (var player = new Player(new PlayerOptions { DataPath = Path.Combine(dir, "data"), Hosts = { ["jetsbe.example"] = url }, Output = output }))
+            {
+                player.Start();
+                player.Execute("wait 4");
+                Assert.DoesNotContain("LoginState", player.Execute("screen"));
+                player.Execute("wait 3");
+                player.Execute("click r_Btn_SubAction");
+                player.Execute("wait 6");
+                Assert.True(UserDataManager.OfflineModusEnabled);
+                Assert.Contains("r_UIRoot/MainMenuState/r_MainTopContainer", player.Execute("screen"));
+            }
+        }
+
         [Fact]
         public void MusicSwitchedOffInTheSettingsStaysOffAfterARestart()
         {
