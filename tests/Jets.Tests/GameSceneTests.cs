@@ -333,11 +333,12 @@ namespace Jets.Tests
             Assert.NotEqual(0, (int)sessions[0]["GhostId"]);
         }
     
+        // The whole path from the start: guest, main menu, game set-up, Play, the game, pause, back to the main menu.
         [Fact]
         public void PausedGameLeftForTheMainMenu()
         {
             WriteLevel();
-            JetsGameState game = Play(MissionType.collectStamps);
+            JetsGameState game = PlayFromGameSetup();
             WaitForGameplay(game);
             player.Execute("click r_PauseButton");
             player.Execute("click r_MainMenuButton");
@@ -346,6 +347,7 @@ namespace Jets.Tests
             player.Execute("wait 6");
             Assert.Contains("r_UIRoot/MainMenuState", player.Execute("screen"));
             Assert.Null(GameplayAccesPoint.Instance.jetsGameState);
+            Assert.True(!output.ToString().Contains("[Exception]"), output.ToString());
         }
     }
 }
