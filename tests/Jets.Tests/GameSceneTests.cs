@@ -20,6 +20,7 @@ namespace Jets.Tests
         readonly BackendServer server;
         readonly string url;
         Player player;
+        string streetContent = "";
 
         public GameSceneTests()
         {
@@ -42,14 +43,14 @@ namespace Jets.Tests
             Directory.Delete(dir, true);
         }
 
-        // A chunk of 40 units along z, an intro chunk when a mission is given; extra adds children (its layouts).
-        static string Chunk(string name, string mission, string extra = "")
+        // A chunk of 40 units along z, an intro chunk when a mission is given; content adds children.
+        static string Chunk(string name, string mission, string content = "")
         {
             string info = mission == null ? "{\"placement\": \"repeat\"}" : "{\"missionType\": \"" + mission + "\", \"placement\": \"intro\"}";
             string intro = mission == null ? "" : ", {\"name\": \"Mission\"}, {\"name\": \"IntroCamera\", \"components\": [{\"type\": \"Camera\"}]}";
             return "{\"name\": \"" + name + "\", \"components\": [{\"type\": \"ResourceChunkInfo\", \"fields\": " + info + "}], \"children\": ["
                 + "{\"name\": \"Snappoints\", \"children\": [{\"name\": \"SnappointStart\"}, {\"name\": \"SnappointEnd\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": 0, \"y\": 0, \"z\": 40}}}]}]}"
-                + intro + extra + "]}";
+                + intro + content + "]}";
         }
 
         static string Box(string name, string layer, bool trigger, float x, float y, float z, string extra = "")
@@ -67,13 +68,7 @@ namespace Jets.Tests
 
         void WriteLevel(params string[] objects)
         {
-            WriteLevelWithStreet("", objects);
-        }
-
-        // The street chunk with children of its own, such as a layout whose spawnpoints the world fills.
-        void WriteLevelWithStreet(string street, params string[] objects)
-        {
-            string chunks = Chunk("Street01", null, street);
+            string chunks = Chunk("Street01", null, streetContent);
             foreach (string mission in new[] { "collectStamps", "survival", "aerobatics", "hitBreakables", "hitAndRun_Pigeon", "allInOne" })
             {
                 chunks += ", " + Chunk("Intro_" + mission, mission);
@@ -213,13 +208,13 @@ namespace Jets.Tests
         }
 
         [Fact]
-        public void MagnetPullsTheStampsOfTheNextLane()
+        public void MagnetPullsAStampFromTwoLanesAside()
         {
             // The street's layout spawns a stamp two lanes aside, from the stamp under ResourcePickups.
             string spawnpoint = "{\"name\": \"Spawnpoint\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": 4, \"y\": 1, \"z\": 20}}}, "
                 + "{\"type\": \"PickupSpawnPointInfo\", \"fields\": {\"classification\": \"stampBlue\"}}]}";
-            WriteLevelWithStreet(", {\"name\": \"Layouts\", \"children\": [{\"name\": \"Layout1\", \"children\": [{\"name\": \"Pickups\", \"children\": [" + spawnpoint + "]}]}]}",
-                "{\"name\": \"ResourcePickups\", \"children\": [" + Pickup("stampBlue", 0) + "]}");
+            streetContent = ", {\"name\": \"Layouts\", \"children\": [{\"name\": \"Layout1\", \"children\": [{\"name\": \"Pickups\", \"children\": [" + spawnpoint + "]}]}]}";
+            WriteLevel("{\"name\": \"ResourcePickups\", \"children\": [" + Pickup("stampBlue", 0) + "]}");
             JetsGameState game = Play(MissionType.collectStamps, PowerUpTypes.CoinMagnet);
             WaitForGameplay(game);
             player.Execute("click r_PowerupButtonContainer");
@@ -353,6 +348,38 @@ namespace Jets.Tests
             Assert.Contains("r_BtnMainMenu", player.Execute("screen"));
         }
 
+        // The sound that the chunk's listener named Bell plays, while it lasts.
+        static AudioSource BellSound()
+        {
+            foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+            {
+                if (source.transform.parent != null && source.transform.parent.name == "Bell")
+                {
+                    return source;
+                }
+            }
+            return null;
+        }
+
+        [Fact]
+        public void FlyingThroughAChunksEventTriggerPlaysItsListenersSound()
+        {
+            streetContent = ", " + Box("BellTrigger", "Default", true, 0, 1, 10, ", {\"type\": \"WorldTriggerDispatcher\", \"fields\": {\"EventKey\": \"Bell\"}}")
+                + ", {\"name\": \"Bell\", \"components\": [{\"type\": \"AudioEventListener\", \"fields\": {\"EventKeys\": [\"Bell\"], \"AudioData\": {\"name\": \"BellRing\", \"volume\": 1, \"pitch\": 1}}}]}";
+            WriteLevel();
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            Assert.Null(BellSound());
+            for (int i = 0; i < 300 && BellSound() == null; i++)
+            {
+                player.RunFrames(1);
+            }
+            AudioSource bell = BellSound();
+            Assert.NotNull(bell);
+            Assert.EndsWith("BellRing", bell.clip.name);
+            Assert.InRange(game.playerController.playerTransform.position.z, 49f, 52f);
+        }
+
         [Fact]
         public void ChallengersGhostIsReplayed()
         {
@@ -386,6 +413,7 @@ namespace Jets.Tests
             Assert.NotEqual(0, (int)sessions[0]["GhostId"]);
         }
     
+        // The whole path from the start: guest, main menu, game set-up, Play, the game, pause, back to the main menu.
         [Fact]
         public void FirstLevelGainedAtGameOverFillsTheBarAndUnlocksTheNextMission()
         {
@@ -439,7 +467,7 @@ namespace Jets.Tests
         public void PausedGameLeftForTheMainMenu()
         {
             WriteLevel();
-            JetsGameState game = Play(MissionType.collectStamps);
+            JetsGameState game = PlayFromGameSetup();
             WaitForGameplay(game);
             player.Execute("click r_PauseButton");
             player.Execute("click r_MainMenuButton");
@@ -448,6 +476,7 @@ namespace Jets.Tests
             player.Execute("wait 6");
             Assert.Contains("r_UIRoot/MainMenuState", player.Execute("screen"));
             Assert.Null(GameplayAccesPoint.Instance.jetsGameState);
+            Assert.True(!output.ToString().Contains("[Exception]"), output.ToString());
         }
     }
 }

@@ -63,6 +63,42 @@ namespace Jets.Tests
             Assert.DoesNotContain("[Exception]", output.ToString());
         }
 
+        // With the server down, start-up waits out its 5 s for the settings before the login screen offers offline play.
+        [Fact]
+        public void WithTheServerDownPlayOfflineAfterStartUpsTimeoutStaysInTheMainMenu()
+        {
+            server.Dispose();
+            using (var player = new Player(new PlayerOptions { DataPath = Path.Combine(dir, "data"), Hosts = { ["jetsbe.example"] = url }, Output = output }))
+            {
+                player.Start();
+                player.Execute("wait 4");
+                Assert.DoesNotContain("LoginState", player.Execute("screen"));
+                player.Execute("wait 3");
+                player.Execute("click r_Btn_SubAction");
+                player.Execute("wait 6");
+                Assert.True(UserDataManager.OfflineModusEnabled);
+                Assert.Contains("r_UIRoot/MainMenuState/r_MainTopContainer", player.Execute("screen"));
+            }
+        }
+
+        [Fact]
+        public void CarouselItemClickedOnTheRightComesIntoFocusAndOpensItsMode()
+        {
+            using (Player player = StartAsGuest())
+            {
+                // Practice is in focus and Versus stands on its right.
+                player.Execute("click r_BtnCarouselCenter");
+                player.Execute("wait 1");
+                Assert.Contains("r_TxtModeDescription \"Versus\"", player.Execute("screen"));
+                // In focus, Versus signs the guest in, then opens the friends to challenge.
+                player.Execute("click r_BtnCarouselCenter");
+                player.Execute("wait 3");
+                player.Execute("click r_BtnCarouselCenter");
+                player.Execute("wait 3");
+                Assert.Contains("r_UIRoot/FriendSelectGuiState/r_Select a friend \"Select a friend\"", player.Execute("screen"));
+            }
+        }
+
         [Fact]
         public void MusicSwitchedOffInTheSettingsStaysOffAfterARestart()
         {
