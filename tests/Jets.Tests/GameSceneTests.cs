@@ -298,6 +298,22 @@ namespace Jets.Tests
         }
 
         [Fact]
+        public void BackButtonPausesAndResumesTheFlight()
+        {
+            WriteLevel();
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            player.Execute("key Escape");
+            Assert.True(game.IsGameplayPaused);
+            Assert.Contains("r_ContinueButton", player.Execute("screen"));
+            player.Execute("wait 1");
+            player.Execute("key Escape");
+            player.Execute("wait 4");
+            Assert.False(game.IsGameplayPaused);
+            Assert.DoesNotContain("r_ContinueButton", player.Execute("screen"));
+        }
+
+        [Fact]
         public void StampPickedUpCountsOnTheHud()
         {
             WriteLevel(Pickup("stampBlue", 20));
