@@ -66,6 +66,21 @@ namespace Jets.Tests
                 + "{\"type\": \"ResourcePickupInfo\", \"fields\": {\"classification\": \"" + classification + "\"}}], \"children\": [" + Box("Trigger", "Pickups", true, 0, 0, 0) + "]}";
         }
 
+        // The street's layout: one spawnpoint of the group (Pickups, Props) 20 along the street, which the world fills from
+        // the level's resources of that kind.
+        static string StreetLayout(string group, float x, string info)
+        {
+            return ", {\"name\": \"Layouts\", \"children\": [{\"name\": \"Layout1\", \"children\": [{\"name\": \"" + group + "\", \"children\": [{\"name\": \"Spawnpoint\", \"components\": ["
+                + "{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": " + x + ", \"y\": 1, \"z\": 20}}}, " + info + "]}]}]}]}";
+        }
+
+        // A prop the street's layout spawns: a trigger box with the prop's own component.
+        void WritePropLevel(string name, string component)
+        {
+            streetContent = StreetLayout("Props", 0, "{\"type\": \"PropSpawnPointInfo\", \"fields\": {\"classifications\": [\"undefined\"], \"probability\": \"always\"}}");
+            WriteLevel("{\"name\": \"ResourceProps\", \"children\": [" + Box(name, "Default", true, 0, 0, 0, ", {\"type\": \"ResourcePropInfo\"}, {\"type\": \"" + component + "\"}") + "]}");
+        }
+
         void WriteLevel(params string[] objects)
         {
             string chunks = Chunk("Street01", null, streetContent);
@@ -166,6 +181,52 @@ namespace Jets.Tests
         }
 
         [Fact]
+        public void AerobaticsRingFlownThroughScores()
+        {
+            WritePropLevel("Ring", "FlyThroughTrigger");
+            JetsGameState game = Play(MissionType.aerobatics);
+            WaitForGameplay(game);
+            player.Execute("wait 8");
+            Assert.Equal(1, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore);
+            Assert.Contains("r_P1MissionScoreLabel \"1\"", player.Execute("screen"));
+        }
+
+        [Fact]
+        public void BreakableBoxBoostedThroughScores()
+        {
+            WritePropLevel("BreakableBox", "BreakableObject");
+            JetsGameState game = Play(MissionType.hitBreakables);
+            WaitForGameplay(game);
+            // The box stands 60 along; the boost starts 15 before it (a game's first double tap takes a third tap).
+            while (game.playerController.playerTransform.position.z < 45)
+            {
+                player.RunFrames(1);
+            }
+            player.Execute("tap 640 360");
+            player.Execute("tap 640 360");
+            player.Execute("tap 640 360");
+            player.Execute("wait 3");
+            Assert.Equal(1, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore);
+            Assert.Equal(AirplaneState.flyingNormal, game.playerController.currentState);
+        }
+
+        [Fact]
+        public void PigeonCaughtOnItsPerchScores()
+        {
+            string[] perches = new string[4];
+            for (int i = 0; i < perches.Length; i++)
+            {
+                perches[i] = "{\"name\": \"Perch\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": 0, \"y\": 1, \"z\": " + (40 + 40 * i) + "}}}, "
+                    + "{\"type\": \"HitAndRunTarget\", \"fields\": {\"type\": \"hitAndRun_Pigeon\"}}]}";
+            }
+            WriteLevel(perches);
+            JetsGameState game = Play(MissionType.hitAndRun_Pigeon);
+            WaitForGameplay(game);
+            player.Execute("wait 10");
+            Assert.True(GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore > 0, output.ToString());
+        }
+
+        [Fact]
         public void AllInOneBarrelRollsScoreUnderItsOverlayAndTheSecondInARowShowsTheComboPopup()
         {
             WriteLevel();
@@ -211,9 +272,7 @@ namespace Jets.Tests
         public void MagnetPullsAStampFromTwoLanesAside()
         {
             // The street's layout spawns a stamp two lanes aside, from the stamp under ResourcePickups.
-            string spawnpoint = "{\"name\": \"Spawnpoint\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": 4, \"y\": 1, \"z\": 20}}}, "
-                + "{\"type\": \"PickupSpawnPointInfo\", \"fields\": {\"classification\": \"stampBlue\"}}]}";
-            streetContent = ", {\"name\": \"Layouts\", \"children\": [{\"name\": \"Layout1\", \"children\": [{\"name\": \"Pickups\", \"children\": [" + spawnpoint + "]}]}]}";
+            streetContent = StreetLayout("Pickups", 4, "{\"type\": \"PickupSpawnPointInfo\", \"fields\": {\"classification\": \"stampBlue\"}}");
             WriteLevel("{\"name\": \"ResourcePickups\", \"children\": [" + Pickup("stampBlue", 0) + "]}");
             JetsGameState game = Play(MissionType.collectStamps, PowerUpTypes.CoinMagnet);
             WaitForGameplay(game);
