@@ -40,9 +40,10 @@ public class UnlockOverlayGuiState : GuiState
 	}
 
 	/// <summary>
-	/// Title and subtitle are dictionary keys; an empty one leaves its text empty.
+	/// Both are dictionary keys, the title second as the reward screens give it ("Rewarded", no subtitle); an empty one
+	/// leaves its text empty.
 	/// </summary>
-	public void Show(string title, string subtitle, Sprite icon, int amount)
+	public void Show(string subtitle, string title, Sprite icon, int amount)
 	{
 		ShowTexts(GetText(title), GetText(subtitle), icon, amount);
 	}
