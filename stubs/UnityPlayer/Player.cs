@@ -179,7 +179,7 @@ namespace UnityPlayer
                 output.WriteLine(name + " is not interactable");
         }
 
-        // Active objects in the order of the hierarchy; with onScreen, only those under enabled canvases that are not faded out.
+        // Active objects in the order of the hierarchy; with onScreen, only those under enabled canvases that a person can see.
         private static List<GameObject> Shown(bool onScreen)
         {
             var found = new List<GameObject>();
@@ -201,10 +201,36 @@ namespace UnityPlayer
                     return;
                 underCanvas |= canvas != null;
             }
-            if (underCanvas || !onScreen)
+            if (!onScreen || (underCanvas && Seen(t)))
                 found.Add(t.gameObject);
             foreach (Transform child in t)
                 Walk(child, found, onScreen, underCanvas);
+        }
+
+        // Drawn where a person can see it: no Graphic of it faded to nothing, its rect not wholly off the screen.
+        private static bool Seen(Transform t)
+        {
+            foreach (Graphic g in t.gameObject.GetComponents<Graphic>())
+                if (g.color.a <= 0f)
+                    return false;
+            Rect r = ScreenRect(t);
+            return r.x < UnityEngine.Screen.width && r.x + r.width > 0f && r.y < UnityEngine.Screen.height && r.y + r.height > 0f;
+        }
+
+        // World positions of the UI are screen pixels.
+        private static Rect ScreenRect(Transform t)
+        {
+            var corners = new Vector3[4];
+            ((RectTransform)t).GetWorldCorners(corners);
+            float x0 = corners[0].x, y0 = corners[0].y, x1 = x0, y1 = y0;
+            foreach (Vector3 c in corners)
+            {
+                x0 = Math.Min(x0, c.x);
+                y0 = Math.Min(y0, c.y);
+                x1 = Math.Max(x1, c.x);
+                y1 = Math.Max(y1, c.y);
+            }
+            return new Rect(x0, y0, x1 - x0, y1 - y0);
         }
 
         private static string PathOf(GameObject go)
