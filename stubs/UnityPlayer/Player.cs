@@ -157,8 +157,9 @@ namespace UnityPlayer
         // The first object on screen of that name (or path end) whose control can be used; else says why none can.
         private void Use<T>(string name, string what, Action<T> act) where T : Selectable
         {
-            GameObject first = null;
-            foreach (GameObject go in Shown(true))
+            List<GameObject> shown = Shown(true);
+            GameObject first = null, cover = null;
+            foreach (GameObject go in shown)
             {
                 string path = PathOf(go);
                 if (path != name && !path.EndsWith("/" + name))
@@ -167,12 +168,17 @@ namespace UnityPlayer
                 T control = go.GetComponent<T>();
                 if (control != null && control.Usable)
                 {
+                    cover = Cover(go, shown);
+                    if (cover != null)
+                        continue;
                     act(control);
                     return;
                 }
             }
             if (first == null)
                 output.WriteLine("Nothing on screen named " + name);
+            else if (cover != null)
+                output.WriteLine(name + " is under " + PathOf(cover));
             else if (first.GetComponent<T>() == null)
                 output.WriteLine(name + " has no " + what);
             else
@@ -233,6 +239,46 @@ namespace UnityPlayer
             return new Rect(x0, y0, x1 - x0, y1 - y0);
         }
 
+        // What takes a tap anywhere on the control instead of it: an enabled image outside it, drawn later on the same canvas,
+        // under no CanvasGroup that lets rays through, whose rect holds the control's and is larger. The views leave labels,
+        // list items and icons on one default square, so a Text or an image of the control's own size is taken to lie beside it.
+        private static GameObject Cover(GameObject control, List<GameObject> shown)
+        {
+            Rect own = ScreenRect(control.transform);
+            Canvas canvas = control.GetComponentInParent<Canvas>();
+            for (int i = shown.IndexOf(control) + 1; i < shown.Count; i++)
+            {
+                Graphic graphic = shown[i].GetComponent<Graphic>();
+                if (graphic == null || graphic is Text || !graphic.enabled || Within(shown[i].transform, control.transform)
+                    || !CatchesRays(shown[i].transform) || shown[i].GetComponentInParent<Canvas>() != canvas)
+                    continue;
+                Rect r = ScreenRect(shown[i].transform);
+                if (r.x <= own.x && r.y <= own.y && r.x + r.width >= own.x + own.width && r.y + r.height >= own.y + own.height
+                    && r.width * r.height > own.width * own.height)
+                    return shown[i];
+            }
+            return null;
+        }
+
+        private static bool Within(Transform t, Transform ancestor)
+        {
+            for (; t != null; t = t.parent)
+                if (t == ancestor)
+                    return true;
+            return false;
+        }
+
+        private static bool CatchesRays(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                if (group != null && !group.blocksRaycasts)
+                    return false;
+            }
+            return true;
+        }
+
         private static string PathOf(GameObject go)
         {
             return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
@@ -242,7 +288,8 @@ namespace UnityPlayer
         private void Screen()
         {
             int lines = 0;
-            foreach (GameObject go in Shown(true))
+            List<GameObject> shown = Shown(true);
+            foreach (GameObject go in shown)
             {
                 var parts = new List<string>();
                 Text text = go.GetComponent<Text>();
@@ -252,7 +299,7 @@ namespace UnityPlayer
                 if (toggle != null && toggle.enabled)
                     parts.Add(toggle.isOn ? "[Toggle on]" : "[Toggle off]");
                 Button button = go.GetComponent<Button>();
-                if (button != null && button.Usable)
+                if (button != null && button.Usable && Cover(go, shown) == null)
                     parts.Add("[Button]");
                 if (parts.Count == 0)
                     continue;

@@ -10,7 +10,7 @@ using Xunit;
 namespace Jets.Tests
 {
     /// <summary>
-    /// The shop, played through the game from its start, with the server stand-in in this process on a free port that the
+    /// The shop and an open popup over the main menu, played through the game from its start, with the server stand-in in this process on a free port that the
     /// game's backend host points at. (The revive popup and the single-player game over are played in GameSceneTests.)
     /// </summary>
     public class ScreenTests : IDisposable
@@ -79,6 +79,26 @@ namespace Jets.Tests
             Assert.False(inputLock.IsVisible);
             Assert.Equal(wings, inventory.diamonds);
             Assert.False(Find<IapManager>().purchaseInProgress);
+        }
+
+        [Fact]
+        public void OpenPopupsBackgroundTakesTheClickMeantForTheMenuBelow()
+        {
+            ToMainMenu();
+            MainMenuSettingsChildState settings = Find<MainMenuSettingsChildState>();
+            player.Execute("key Escape");
+            player.Execute("wait 1");
+
+            Assert.DoesNotContain("r_BtnSettings [Button]", player.Execute("screen"));
+            Assert.StartsWith("r_BtnSettings is under r_UIRoot/ChoicePopup(Clone)/r_Background", player.Execute("click r_BtnSettings"));
+            player.Execute("wait 2");
+            Assert.False(settings.IsVisible);
+
+            player.Execute("click r_Btn_Decline");
+            player.Execute("wait 1");
+            Assert.Equal("", player.Execute("click r_BtnSettings"));
+            player.Execute("wait 2");
+            Assert.True(settings.IsVisible);
         }
     }
 }
