@@ -1,0 +1,77 @@
+using System;
+using UnityPlayer;
+using Xunit;
+
+namespace Jets.Tests
+{
+    /// <summary>
+    /// Log out, the connection watch and the server's status, played from the game's start.
+    /// </summary>
+    public class AccountTests : IDisposable
+    {
+        readonly GameRun run = new GameRun();
+
+        public void Dispose()
+        {
+            run.Dispose();
+        }
+
+        [Fact]
+        public void LogoutInTheSettingsReturnsToTheLoginScreen()
+        {
+            run.StartAtMainMenu("alice");
+            run.Run("click r_BtnSettings", "wait 2");
+            Assert.Contains("r_TxtLoggedSocial \"Facebook\"", run.Screen());
+            run.Run("click r_BtnLogout", "wait 3");
+            Assert.Contains("r_UIRoot/LoginState/r_ConnectBtns/r_BtnLogin [Button]", run.Screen());
+            Assert.False(GameRun.Find<GigyaCommunicator>().IsLoggedIn);
+        }
+
+        // Back closes an open panel, steps back in the game set-up, asks before logging out and before quitting.
+        [Fact]
+        public void AndroidBackButtonStepsBackOneScreenAtATimeAndAsksBeforeLoggingOutOrQuitting()
+        {
+            Player player = run.StartAtMainMenu();
+            run.Run("click r_BtnSettings", "wait 2", "key Escape", "wait 2");
+            Assert.DoesNotContain("r_BtnLogout", run.Screen());
+            run.Run("click r_BtnCarouselLeft", "wait 3", "click ams", "wait 2", "key Escape", "wait 2");
+            string screen = run.Screen();
+            Assert.Contains("GameSetupGuiState/r_HideableGroup/r_TxtTitleChoice \"Amsterdam\"", screen);
+            Assert.DoesNotContain("r_SelectionStackElement_2", screen);
+            run.Run("key Escape", "wait 2");
+            Assert.Contains("r_UIRoot/MainMenuState/r_MainTopContainer", run.Screen());
+
+            run.Run("key Escape", "wait 1");
+            Assert.Contains("ChoicePopup(Clone)/r_Txt_Header \"Log out\"", run.Screen());
+            run.Run("click r_Btn_Accept", "wait 3");
+            Assert.Contains("r_UIRoot/LoginState/r_ConnectBtns/r_BtnGuest [Button]", run.Screen());
+
+            run.Run("key Escape", "wait 1");
+            Assert.Contains("ChoicePopup(Clone)/r_Txt_Header \"Quit\"", run.Screen());
+            Assert.False(player.HasQuit);
+            run.Run("click r_Btn_Accept");
+            Assert.True(player.HasQuit);
+        }
+
+        [Fact]
+        public void ConnectionLostLeadsToOfflinePlayAndWhenItIsFoundGoOnlineReturnsToTheLoginScreen()
+        {
+            run.StartAtMainMenu();
+            run.Run("network off", "wait 6");
+            Assert.Contains("ChoicePopup(Clone)/r_Txt_Header \"Connection lost\"", run.Screen());
+            run.Run("click r_Btn_SubAction", "wait 3", "click r_BtnGuest", "wait 1");
+            Assert.Contains("ChoicePopup(Clone)/r_Txt_Header \"No connection\"", run.Screen());
+            run.Run("click r_Btn_SubAction", "wait 3");
+            Assert.True(UserDataManager.OfflineModusEnabled);
+            Assert.Contains("OfflineWarningGuiState/r_OfflineIndication [Button]", run.Screen());
+
+            run.Run("network on", "wait 6");
+            Assert.Contains("ChoicePopup(Clone)/r_Txt_Header \"Connection found\"", run.Screen());
+            run.Run("click r_Btn_Action", "wait 3");
+            Assert.False(UserDataManager.OfflineModusEnabled);
+            string screen = run.Screen();
+            Assert.Contains("r_UIRoot/LoginState/r_ConnectBtns/r_BtnGuest [Button]", screen);
+            Assert.DoesNotContain("r_OfflineIndication", screen);
+        }
+    }
+}
