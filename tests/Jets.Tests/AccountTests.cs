@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityPlayer;
 using Xunit;
 
@@ -72,6 +73,25 @@ namespace Jets.Tests
             string screen = run.Screen();
             Assert.Contains("r_UIRoot/LoginState/r_ConnectBtns/r_BtnGuest [Button]", screen);
             Assert.DoesNotContain("r_OfflineIndication", screen);
+        }
+
+        // Start-up's own calls answer while no screen is up; the guest's sign-in is answered on the login screen.
+        [Fact]
+        public void ServerDownForMaintenanceSaysSoAndOffersOfflinePlay()
+        {
+            run.Server.Dispose();
+            File.WriteAllText(Path.Combine(run.Dir, "backend", "backend.json"), "{\"Maintenance\": true}");
+            run.StartServer();
+            run.Start();
+            run.Run("wait 6", "click r_BtnGuest", "wait 1");
+            string screen = run.Screen();
+            Assert.Contains("ServerStatusPopup(Clone)/r_Txt_Header \"Maintenance\"", screen);
+            Assert.DoesNotContain("r_Btn_Update", screen);
+            run.Run("click r_Btn_Offline", "wait 3");
+            Assert.True(UserDataManager.OfflineModusEnabled);
+            screen = run.Screen();
+            Assert.Contains("r_UIRoot/MainMenuState/r_MainTopContainer", screen);
+            Assert.DoesNotContain("ServerStatusPopup", screen);
         }
     }
 }

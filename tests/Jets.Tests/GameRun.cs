@@ -44,13 +44,19 @@ namespace Jets.Tests
             return Player;
         }
 
-        // Started, then from the login screen into the main menu: as a guest, or signed in as the user with a provider.
+        // Started, then from the login screen into the main menu.
         public Player StartAtMainMenu(string user = null, string zone = null)
         {
             Start(user, zone);
             Player.Execute("wait 5");
+            return EnterMainMenu(user != null);
+        }
+
+        // From the login screen into the main menu: as a guest, or signed in with a provider.
+        public Player EnterMainMenu(bool signIn = false)
+        {
             Assert.Contains("r_UIRoot/LoginState/r_ConnectBtns/r_BtnGuest [Button]", Screen());
-            Player.Execute(user == null ? "click r_BtnGuest" : "click r_BtnLogin");
+            Player.Execute(signIn ? "click r_BtnLogin" : "click r_BtnGuest");
             Player.Execute("wait 3");
             Assert.Contains("r_UIRoot/MainMenuState/r_MainTopContainer", Screen());
             return Player;
