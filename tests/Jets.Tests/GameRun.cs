@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using JetsBackend;
 using UnityPlayer;
 using Xunit;
@@ -35,9 +36,12 @@ namespace Jets.Tests
             Server.Start();
         }
 
-        // The player from the game's start; user and zone are the sign-in and Indoors stand-ins'.
+        // The player from the game's start, a launch of the app: the statics its process starts with are set back (once a
+        // launch the rate prompt counts and the flights load). User and zone are the sign-in and Indoors stand-ins'.
         public Player Start(string user = null, string zone = null)
         {
+            typeof(RateThisAppGuiState).GetField("sessionLocked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(FlightFlowHandler).GetField("hasLoadedFlightData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Player = new Player(new PlayerOptions { DataPath = Path.Combine(Dir, "data"), Hosts = { ["jetsbe.example"] = "http://127.0.0.1:" + Port },
                 User = user, Zone = zone, Output = Output });
             Player.Start();

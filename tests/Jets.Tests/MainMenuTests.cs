@@ -1,7 +1,5 @@
 using System;
-using System.Reflection;
 using UnityEngine;
-using UnityPlayer;
 using Xunit;
 
 namespace Jets.Tests
@@ -47,23 +45,16 @@ namespace Jets.Tests
             Assert.DoesNotContain("BetaNotAvailableGuiState", run.Screen());
         }
 
-        // Each start of the player is a launch of the app; the prompt's once-a-launch lock is a static of the app's process.
-        Player Launch()
-        {
-            typeof(RateThisAppGuiState).GetField("sessionLocked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            return run.StartAtMainMenu();
-        }
-
         [Fact]
         public void RateThisAppOpensOnTheThirdLaunchAndRateOpensTheStore()
         {
             for (int launch = 1; launch < 3; launch++)
             {
-                Launch();
+                run.StartAtMainMenu();
                 Assert.DoesNotContain("r_BtnRateApp", run.Screen());
                 run.Player.Dispose();
             }
-            Launch();
+            run.StartAtMainMenu();
             Assert.Contains("RateThisAppGuiState/r_BtnRateApp [Button]", run.Screen());
             run.Run("click r_BtnRateApp", "wait 1");
             Assert.DoesNotContain("r_BtnRateApp", run.Screen());
@@ -80,7 +71,7 @@ namespace Jets.Tests
             run.Start();
             PlayerPrefs.SetInt("RateApp_OpenAppCount", 2);
             run.Player.Dispose();
-            Launch();
+            run.StartAtMainMenu();
             run.Run("click " + button, "wait 1");
             Assert.DoesNotContain("r_BtnRateApp", run.Screen());
             Assert.False(PlayerPrefs.HasKey("RateApp_OpenAppCount"));
