@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityPlayer;
 using Xunit;
@@ -17,15 +18,20 @@ namespace Jets.Tests
             run.Dispose();
         }
 
+        // Analytics hears of the sign-in and the log-out.
         [Fact]
         public void LogoutInTheSettingsReturnsToTheLoginScreen()
         {
+            int sent = GA.Sent.Count;
             run.StartAtMainMenu("alice");
             run.Run("click r_BtnSettings", "wait 2");
             Assert.Contains("r_TxtLoggedSocial \"Facebook\"", run.Screen());
             run.Run("click r_BtnLogout", "wait 3");
             Assert.Contains("r_UIRoot/LoginState/r_ConnectBtns/r_BtnLogin [Button]", run.Screen());
             Assert.False(GameRun.Find<GigyaCommunicator>().IsLoggedIn);
+            List<string> events = GA.Sent.GetRange(sent, GA.Sent.Count - sent);
+            Assert.Contains("Design Flow:Login Screen:Choose Login 1", events);
+            Assert.Contains("Design Flow:Log Out 1", events);
         }
 
         // Back closes an open panel, steps back in the game set-up, asks before logging out and before quitting.

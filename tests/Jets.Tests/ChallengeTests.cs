@@ -54,6 +54,15 @@ namespace Jets.Tests
             Assert.True(GameRun.Find<UserDataManager>().menuChoices.isChallenger);
         }
 
+        // The sign-in stand-in's friends all play, so an invite goes out through the Facebook invite button.
+        [Fact]
+        public void FacebookInviteFromVersusIsSent()
+        {
+            AliceOpensVersusWithBobKnown();
+            run.Run("click r_BtnFacebookInvite", "wait 1");
+            Assert.Contains("ChoicePopup(Clone)/r_Txt_Message \"Your invite is sent.\"", run.Screen());
+        }
+
         [Fact]
         public void ChallengeAcceptedOpensTheGameSetupWithItsChoicesLockedAndTheGhostDownloaded()
         {

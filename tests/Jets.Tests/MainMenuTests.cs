@@ -36,6 +36,22 @@ namespace Jets.Tests
         }
 
         [Fact]
+        public void ServerUnreachableWhenTheMessagesOpenOffersARetryThatLoadsThem()
+        {
+            run.StartAtMainMenu();
+            GameRun.Find<BackendManager>().SendMessages("Wing won", "You won a wing.", "1", "reward_wing", "", null, false);
+            run.Run("wait 1");
+            run.Server.Dispose();
+            run.Run("click r_BtnMail", "wait 2");
+            Assert.Contains("ChoicePopup(Clone)/r_Txt_Header \"Server unreachable\"", run.Screen());
+            run.StartServer();
+            run.Run("click r_Btn_Action", "wait 2");
+            string screen = run.Screen();
+            Assert.DoesNotContain("ChoicePopup", screen);
+            Assert.Contains("MessageElement(Clone)/r_TxtTitle \"Wing won\"", screen);
+        }
+
+        [Fact]
         public void ScoresShowTheNotAvailablePanelUntilATap()
         {
             run.StartAtMainMenu();
