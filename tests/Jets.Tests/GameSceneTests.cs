@@ -66,6 +66,21 @@ namespace Jets.Tests
                 + "{\"type\": \"ResourcePickupInfo\", \"fields\": {\"classification\": \"" + classification + "\"}}], \"children\": [" + Box("Trigger", "Pickups", true, 0, 0, 0) + "]}";
         }
 
+        // The street's layout: one spawnpoint of the group (Pickups, Props) 20 along the street, which the world fills from
+        // the level's resources of that kind.
+        static string StreetLayout(string group, float x, string info)
+        {
+            return ", {\"name\": \"Layouts\", \"children\": [{\"name\": \"Layout1\", \"children\": [{\"name\": \"" + group + "\", \"children\": [{\"name\": \"Spawnpoint\", \"components\": ["
+                + "{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": " + x + ", \"y\": 1, \"z\": 20}}}, " + info + "]}]}]}]}";
+        }
+
+        // A prop the street's layout spawns: a trigger box with the prop's own component.
+        void WritePropLevel(string name, string component)
+        {
+            streetContent = StreetLayout("Props", 0, "{\"type\": \"PropSpawnPointInfo\", \"fields\": {\"classifications\": [\"undefined\"], \"probability\": \"always\"}}");
+            WriteLevel("{\"name\": \"ResourceProps\", \"children\": [" + Box(name, "Default", true, 0, 0, 0, ", {\"type\": \"ResourcePropInfo\"}, {\"type\": \"" + component + "\"}") + "]}");
+        }
+
         void WriteLevel(params string[] objects)
         {
             string chunks = Chunk("Street01", null, streetContent);
@@ -166,6 +181,68 @@ namespace Jets.Tests
         }
 
         [Fact]
+        public void AerobaticsRingFlownThroughScores()
+        {
+            WritePropLevel("Ring", "FlyThroughTrigger");
+            JetsGameState game = Play(MissionType.aerobatics);
+            WaitForGameplay(game);
+            player.Execute("wait 8");
+            Assert.Equal(1, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore);
+            Assert.Contains("r_P1MissionScoreLabel \"1\"", player.Execute("screen"));
+        }
+
+        [Fact]
+        public void BreakableBoxBoostedThroughScores()
+        {
+            WritePropLevel("BreakableBox", "BreakableObject");
+            JetsGameState game = Play(MissionType.hitBreakables);
+            WaitForGameplay(game);
+            // The box stands 60 along; the boost starts 15 before it (a game's first double tap takes a third tap).
+            while (game.playerController.playerTransform.position.z < 45)
+            {
+                player.RunFrames(1);
+            }
+            player.Execute("tap 640 360");
+            player.Execute("tap 640 360");
+            player.Execute("tap 640 360");
+            player.Execute("wait 3");
+            Assert.Equal(1, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore);
+            Assert.Equal(AirplaneState.flyingNormal, game.playerController.currentState);
+        }
+
+        [Fact]
+        public void PigeonCaughtOnItsPerchScores()
+        {
+            string[] perches = new string[4];
+            for (int i = 0; i < perches.Length; i++)
+            {
+                perches[i] = "{\"name\": \"Perch\", \"components\": [{\"type\": \"Transform\", \"fields\": {\"localPosition\": {\"x\": 0, \"y\": 1, \"z\": " + (40 + 40 * i) + "}}}, "
+                    + "{\"type\": \"HitAndRunTarget\", \"fields\": {\"type\": \"hitAndRun_Pigeon\"}}]}";
+            }
+            WriteLevel(perches);
+            JetsGameState game = Play(MissionType.hitAndRun_Pigeon);
+            WaitForGameplay(game);
+            player.Execute("wait 10");
+            Assert.True(GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore > 0, output.ToString());
+        }
+
+        [Fact]
+        public void AllInOneBarrelRollsScoreUnderItsOverlayAndTheSecondInARowShowsTheComboPopup()
+        {
+            WriteLevel();
+            JetsGameState game = Play(MissionType.allInOne);
+            WaitForGameplay(game);
+            Assert.Equal(game.guiState.hud.transform, GameObject.Find("r_AllInOneOverlay(Clone)").transform.parent);
+            // With nothing in the level to aim at, the objective is a barrel roll: two quick steps up (then back down).
+            foreach (string line in new[] { "swipe 640 300 640 500", "swipe 640 300 640 500", "wait 1", "swipe 640 500 640 300", "swipe 640 500 640 300", "wait 1", "swipe 640 300 640 500", "swipe 640 300 640 500" })
+            {
+                player.Execute(line);
+            }
+            Assert.Equal(2, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore);
+            Assert.Contains("r_UIRoot/r_MissionIncentivePopup(Clone)/r_TxtMissionIncentive \"Done!\"", player.Execute("screen"));
+        }
+
+        [Fact]
         public void MultiplierPowerUpMultipliesTheStamps()
         {
             WriteLevel(Pickup("stampBlue", 20));
@@ -174,6 +251,35 @@ namespace Jets.Tests
             player.Execute("click r_PowerupButtonContainer");
             player.Execute("wait 4");
             Assert.Equal(10, GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.stampsCollected);
+        }
+
+        [Fact]
+        public void ShieldTakesTheCrashAndTheFlightGoesOn()
+        {
+            WriteLevel(Box("Wall", "Default", false, 0, 1, 25));
+            JetsGameState game = Play(MissionType.collectStamps, PowerUpTypes.Shield);
+            WaitForGameplay(game);
+            player.Execute("click r_PowerupButtonContainer");
+            Assert.True(GameObject.Find("r_SoapBubble(Clone)").GetComponentInChildren<Renderer>().enabled);
+            player.Execute("wait 4");
+            Assert.Equal(1, GameplayAccesPoint.Instance.gameSessionDataController.playerLivesHandler.Lives);
+            Assert.False(game.IsGameplayPaused);
+            Assert.DoesNotContain("ReviveGuiState", player.Execute("screen"));
+            Assert.Equal(AirplaneState.flyingNormal, game.playerController.currentState);
+        }
+
+        [Fact]
+        public void MagnetPullsAStampFromTwoLanesAside()
+        {
+            // The street's layout spawns a stamp two lanes aside, from the stamp under ResourcePickups.
+            streetContent = StreetLayout("Pickups", 4, "{\"type\": \"PickupSpawnPointInfo\", \"fields\": {\"classification\": \"stampBlue\"}}");
+            WriteLevel("{\"name\": \"ResourcePickups\", \"children\": [" + Pickup("stampBlue", 0) + "]}");
+            JetsGameState game = Play(MissionType.collectStamps, PowerUpTypes.CoinMagnet);
+            WaitForGameplay(game);
+            player.Execute("click r_PowerupButtonContainer");
+            Assert.True(GameObject.Find("r_VacuumVisual(Clone)").activeSelf);
+            player.Execute("wait 8");
+            Assert.True(GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.stampsCollected > 0, output.ToString());
         }
 
         [Fact]
@@ -248,6 +354,22 @@ namespace Jets.Tests
             player.Execute("wait 3");
             Assert.False(game.IsGameplayPaused);
             Assert.True(game.playerController.playerTransform.position.z > z);
+        }
+
+        [Fact]
+        public void BackButtonPausesAndResumesTheFlight()
+        {
+            WriteLevel();
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            player.Execute("key Escape");
+            Assert.True(game.IsGameplayPaused);
+            Assert.Contains("r_ContinueButton", player.Execute("screen"));
+            player.Execute("wait 1");
+            player.Execute("key Escape");
+            player.Execute("wait 4");
+            Assert.False(game.IsGameplayPaused);
+            Assert.DoesNotContain("r_ContinueButton", player.Execute("screen"));
         }
 
         [Fact]
@@ -367,6 +489,35 @@ namespace Jets.Tests
         }
     
         // The whole path from the start: guest, main menu, game set-up, Play, the game, pause, back to the main menu.
+        [Fact]
+        public void FirstLevelGainedAtGameOverFillsTheBarAndUnlocksTheNextMission()
+        {
+            // A hundred stamps in a row give the stamps mission its first level (100 XP), then the wall ends the flight.
+            string[] level = new string[101];
+            for (int i = 0; i < 100; i++)
+            {
+                level[i] = Pickup("stampBlue", 10 + i);
+            }
+            level[100] = Box("Wall", "Default", false, 0, 1, 120);
+            WriteLevel(level);
+            JetsGameState game = PlayFromGameSetup();
+            WaitForGameplay(game);
+            for (int i = 0; i < 30 && !player.Execute("screen").Contains("r_BtnDecline"); i++)
+            {
+                player.Execute("wait 1");
+            }
+            player.Execute("click r_BtnDecline");
+            string screen = "";
+            for (int i = 0; i < 20 && !screen.Contains("UnlockOverlayGuiState"); i++)
+            {
+                player.Execute("wait 1");
+                screen = player.Execute("screen");
+            }
+            Assert.Contains("r_UIRoot/UnlockOverlayGuiState/r_TxtTitle \"New mission unlocked!\"", screen);
+            Assert.Contains("r_UIRoot/UnlockOverlayGuiState/r_TxtSubtitle \"Pigeon chase\"", screen);
+            Assert.Contains("r_ExperienceBar/r_TxtLowLevel \"1\"", screen);
+        }
+
         [Fact]
         public void PlayAgainAfterGameOverOpensTheGameSetupWithTheSameCityAndMission()
         {
