@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using JetsBackend;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,41 +8,25 @@ using Xunit;
 namespace Jets.Tests
 {
     /// <summary>
-    /// BackendManager against the server stand-in, started in this process on a free port that the engine's host map points
-    /// the game's backend host at.
+    /// BackendManager against the server stand-in, with the engine's host map pointing the game's backend host at it.
     /// </summary>
     public class BackendManagerTests : IDisposable
     {
-        readonly string dataFolder = Path.Combine(Path.GetTempPath(), "jets-backend-" + Guid.NewGuid().ToString("N"));
-        readonly int port;
-        BackendServer server;
+        readonly GameRun run = new GameRun();
         readonly BackendManager backend;
         readonly List<KeyValuePair<BackendManager.ResponseType, string>> answers = new List<KeyValuePair<BackendManager.ResponseType, string>>();
 
         public BackendManagerTests()
         {
             EngineHost.Reset();
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            EngineHost.Options.Hosts["jetsbe.example"] = "http://127.0.0.1:" + port;
-            server = StartServer();
+            EngineHost.Options.Hosts["jetsbe.example"] = "http://127.0.0.1:" + run.Port;
             backend = new GameObject("BackendManager").AddComponent<BackendManager>();
         }
 
         public void Dispose()
         {
-            server.Dispose();
+            run.Dispose();
             EngineHost.Reset();
-            Directory.Delete(dataFolder, true);
-        }
-
-        BackendServer StartServer()
-        {
-            BackendServer started = new BackendServer(port, dataFolder, GlobalGameplaySettings.GetXML);
-            started.Start();
-            return started;
         }
 
         static void RunFrames(int count)
@@ -121,7 +102,7 @@ namespace Jets.Tests
             backend.OnInputLock += () => events.Add("lock");
             backend.OnInputUnlock += () => events.Add("unlock");
             backend.OnFailedResponseReceived += (callback, call) => { events.Add("failed"); failedCallback = callback; failedCall = call; };
-            server.Dispose();
+            run.Server.Dispose();
 
             backend.GetMessages(Answer, false);
             RunFrames(2);
@@ -130,7 +111,7 @@ namespace Jets.Tests
             Assert.Equal("GetMessages", failedCall["call"]);
             Assert.Empty(answers);
 
-            server = StartServer();
+            run.StartServer();
             backend.DirectCall(failedCall, failedCallback);
             RunFrames(2);
 

@@ -1,41 +1,20 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using JetsBackend;
 using UnityEngine;
-using UnityPlayer;
 using Xunit;
 
 namespace Jets.Tests
 {
     /// <summary>
-    /// UserDataManager and its inventory in the player, against the server stand-in started in this process on a free port.
+    /// UserDataManager and its inventory in the player, against the server stand-in.
     /// </summary>
     public class UserDataManagerTests : IDisposable
     {
-        readonly string dir = Path.Combine(Path.GetTempPath(), "jets-user-" + Guid.NewGuid().ToString("N"));
-        readonly BackendServer server;
-        readonly string url;
-        Player player;
-
-        public UserDataManagerTests()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            url = "http://127.0.0.1:" + port;
-            server = new BackendServer(port, Path.Combine(dir, "backend"), GlobalGameplaySettings.GetXML);
-            server.Start();
-        }
+        readonly GameRun run = new GameRun();
 
         public void Dispose()
         {
-            player.Dispose();
-            server.Dispose();
-            Directory.Delete(dir, true);
+            run.Dispose();
         }
 
         /// <summary>
@@ -43,12 +22,11 @@ namespace Jets.Tests
         /// </summary>
         UserDataManager StartAsGuest()
         {
-            player = new Player(new PlayerOptions { DataPath = Path.Combine(dir, "data"), Hosts = { ["jetsbe.example"] = url }, Output = new StringWriter() });
-            player.Start();
-            player.Execute("wait 2");
-            UserDataManager userManager = UnityEngine.Object.FindObjectOfType<UserDataManager>();
+            run.Start();
+            run.Run("wait 2");
+            UserDataManager userManager = GameRun.Find<UserDataManager>();
             userManager.RetryUserLogin();
-            player.RunFrames(2);
+            run.Player.RunFrames(2);
             Assert.True(userManager.receivedUserData);
             return userManager;
         }
@@ -57,7 +35,7 @@ namespace Jets.Tests
         {
             List<string> results = new List<string>();
             inventory.PurchasePowerup(offerId, false, (succesfull, message) => results.Add(succesfull + " " + message));
-            player.RunFrames(2);
+            run.Player.RunFrames(2);
             return results;
         }
 
@@ -71,7 +49,7 @@ namespace Jets.Tests
             GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession = new GameSessionData { missionType = MissionType.collectStamps, stampsCollected = 200 };
             bool saved = false;
             userManager.SaveSessionDataToDatabase((succesfull, challengeId, wings, message) => saved = succesfull);
-            player.RunFrames(2);
+            run.Player.RunFrames(2);
             Assert.True(saved);
             Assert.Equal(200, inventory.stamps);
 
@@ -87,7 +65,7 @@ namespace Jets.Tests
             inventory.UsePowerup((int)PowerUpTypes.CoinMagnet, (succesfull, message) => used.Add(succesfull));
             Assert.Equal(new[] { true, false }, used);
 
-            player.Execute("quit");
+            run.Run("quit");
             Assert.Equal(20, StartAsGuest().inventoryController.stamps);
         }
 
