@@ -17,12 +17,17 @@ namespace Jets.Tests
             run.Dispose();
         }
 
-        // Alice books a flight through the server; the game's next launch signs her in again on its own and finds it.
-        void BookFlightAndRelaunch(int hoursFromNow, string zone = null)
+        // Alice books a flight through the server.
+        void BookFlight(int hoursFromNow)
         {
             run.StartAtMainMenu("alice");
             GameRun.Find<BackendManager>().AddFlightToBackend(GameRun.Find<UserDataManager>().currentUser.localUserId, "London", hoursFromNow, null, false);
             run.Run("wait 1");
+        }
+
+        // The game's next launch signs Alice in again on its own and finds her flights.
+        void Relaunch(string zone = null)
+        {
             run.Player.Dispose();
             run.Start("alice", zone);
             run.Run("wait 8");
@@ -36,7 +41,8 @@ namespace Jets.Tests
         [Fact]
         public void NewFlightShowsItsBookingRewardOnceAndSchedulesItsTwoNotifications()
         {
-            BookFlightAndRelaunch(30);
+            BookFlight(30);
+            Relaunch();
             string screen = run.Screen();
             Assert.Contains("FlightInfoGuiState/r_TxtInformation \"Have a good flight to London!", screen);
             Assert.Contains("FlightInfoGuiState/r_TxtInitialReward \"10 wings\"", screen);
@@ -48,16 +54,25 @@ namespace Jets.Tests
             Assert.Contains("UnlockOverlayGuiState/r_TxtAmount \"+10\"", screen);
             Assert.Contains("r_MainTopContainer/r_TxtDiamonds \"10\"", screen);
 
-            run.Player.Dispose();
-            run.Start("alice");
-            run.Run("wait 8");
+            Relaunch();
             Assert.DoesNotContain("FlightInfoGuiState", run.Screen());
+        }
+
+        [Fact]
+        public void NotificationsSwitchedOffInTheSettingsAreNotScheduled()
+        {
+            BookFlight(30);
+            run.Run("click r_BtnSettings", "wait 2", "toggle r_ToggleNotifications");
+            Relaunch();
+            Assert.Contains("FlightInfoGuiState/r_BtnRemind [Button]", run.Screen());
+            Assert.Empty(Pending());
         }
 
         [Fact]
         public void CheckInRewardInsideTheFlightsZoneIsCreditedAndClaimingItCancelsTheFlightsNotification()
         {
-            BookFlightAndRelaunch(2, "Tuinkant");
+            BookFlight(2);
+            Relaunch("Tuinkant");
             Assert.Single(Pending());
             run.Run("click r_BtnRemind", "wait 1", "tap 640 360", "wait 8");
             string screen = run.Screen();
@@ -72,7 +87,8 @@ namespace Jets.Tests
         [Fact]
         public void CheckInRewardWaitsWhileTheDeviceIsOutsideTheFlightsZone()
         {
-            BookFlightAndRelaunch(2);
+            BookFlight(2);
+            Relaunch();
             run.Run("click r_BtnRemind", "wait 1", "tap 640 360", "wait 8");
             string screen = run.Screen();
             Assert.DoesNotContain("FlightRewardGuiState", screen);

@@ -37,9 +37,11 @@ namespace Jets.Tests
         }
 
         // The player from the game's start, a launch of the app: the statics its process starts with are set back (once a
-        // launch the rate prompt counts and the flights load). User and zone are the sign-in and Indoors stand-ins'.
+        // launch the rate prompt counts and the flights load; notifications are on until the settings say otherwise). User
+        // and zone are the sign-in and Indoors stand-ins'.
         public Player Start(string user = null, string zone = null)
         {
+            LocalNotificationHelper.NotificationsEnabled = true;
             typeof(RateThisAppGuiState).GetField("sessionLocked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             typeof(FlightFlowHandler).GetField("hasLoadedFlightData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Player = new Player(new PlayerOptions { DataPath = Path.Combine(Dir, "data"), Hosts = { ["jetsbe.example"] = "http://127.0.0.1:" + Port },

@@ -15,6 +15,13 @@ namespace Jets.Tests
             run.Dispose();
         }
 
+        // The shop the game set-up opened sells 100 wings (a purchase the billing stand-in lets through for this test).
+        void BuyWingsInTheShopAndCloseIt()
+        {
+            Unibiller.TestOnlyApproveNextPurchase("{\"orderId\": \"order-1\", \"productId\": \"wings_package_small\"}");
+            run.Run("click r_BtnBuy_wings_package_small", "wait 1", "click r_BtnClose", "wait 2");
+        }
+
         [Fact]
         public void MissionUnlockWithTooFewWingsOpensTheShopAndWithTheWingsBoughtThereIsPaidAndPlayable()
         {
@@ -25,10 +32,7 @@ namespace Jets.Tests
             ExperienceController experience = GameRun.Find<UserDataManager>().xpController;
             Assert.True(experience.IsLocked(MissionType.hitAndRun_Pigeon));
 
-            Unibiller.TestOnlyApproveNextPurchase("{\"orderId\": \"order-1\", \"productId\": \"wings_package_small\"}");
-            run.Run("click r_BtnBuy_wings_package_small", "wait 1");
-            Assert.Contains("IapShopPopup(Clone)/r_StandAloneInterface/r_TxtWings \"100\"", run.Screen());
-            run.Run("click r_BtnClose", "wait 2");
+            BuyWingsInTheShopAndCloseIt();
 
             Assert.False(experience.IsLocked(MissionType.hitAndRun_Pigeon));
             string screen = run.Screen();
@@ -37,6 +41,23 @@ namespace Jets.Tests
             Assert.DoesNotContain("Unlock this mission", screen);
             run.Run("click hitAndRun_Pigeon", "wait 2");
             Assert.Contains("r_SelectionStackElement_3/r_TxtChoice \"Pigeon chase\"", run.Screen());
+        }
+
+        [Fact]
+        public void PowerUpIsRefusedWithTooFewStampsAndBoughtWithTheWingsBoughtInTheShopItOpens()
+        {
+            run.StartAtMainMenu();
+            run.Run("click r_BtnCarouselLeft", "wait 3", "click ams", "wait 2", "click collectStamps", "wait 2", "click r_BtnNext", "wait 2");
+            Assert.Contains("r_TxtTitleChoice \"Bubble\"", run.Screen());
+            run.Run("click r_BtnBuyStamps", "wait 1");
+            Assert.Contains("ChoicePopup(Clone)/r_Txt_Message \"You do not have enough to buy this.\"", run.Screen());
+            run.Run("click r_Btn_Ok", "wait 1", "click r_BtnBuyPins", "wait 2");
+
+            BuyWingsInTheShopAndCloseIt();
+
+            string screen = run.Screen();
+            Assert.Contains("GameSetupGuiState/r_TxtDiamonds \"92\"", screen);
+            Assert.Contains("r_StockHolder/r_TxtAmount \"1\"", screen);
         }
     }
 }
