@@ -7,7 +7,7 @@ using Xunit;
 namespace Jets.Tests
 {
     /// <summary>
-    /// Log out, the connection watch and the server's status, played from the game's start.
+    /// Log out, the Android back button, the connection watch and the server's status, played from the game's start.
     /// </summary>
     public class AccountTests : IDisposable
     {
