@@ -30,7 +30,9 @@ namespace Jets.Tests
             run.Run("click r_BtnMail", "wait 2");
             Assert.Contains("r_ContentHolder/MessageElement(Clone)/r_TxtTitle \"Wing won\"", run.Screen());
             run.Run("click r_BtnDelete", "wait 1");
-            Assert.DoesNotContain("MessageElement", run.Screen());
+            string screen = run.Screen();
+            Assert.DoesNotContain("MessageElement", screen);
+            Assert.Contains("r_NoMessages/r_TxtNoMessages \"You have no messages.\"", screen);
             run.Run("click r_BtnBack", "wait 2");
             Assert.DoesNotContain("r_TxtMessagesCount", run.Screen());
         }
