@@ -11,7 +11,7 @@ namespace Jets.Tests
 {
     /// <summary>
     /// The game from its start against the server stand-in, started in this process on a free port that the game's backend
-    /// host is mapped to; the player's and the server's data in a folder of the run's own.
+    /// host is mapped to; the player's and the server's data, and the scenes a test writes, in a folder of the run's own.
     /// </summary>
     public sealed class GameRun : IDisposable
     {
@@ -44,7 +44,7 @@ namespace Jets.Tests
             LocalNotificationHelper.NotificationsEnabled = true;
             typeof(RateThisAppGuiState).GetField("sessionLocked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             typeof(FlightFlowHandler).GetField("hasLoadedFlightData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            Player = new Player(new PlayerOptions { DataPath = Path.Combine(Dir, "data"), Hosts = { ["jetsbe.example"] = "http://127.0.0.1:" + Port },
+            Player = new Player(new PlayerOptions { DataPath = Path.Combine(Dir, "data"), ScenesPath = Path.Combine(Dir, "scenes"), Hosts = { ["jetsbe.example"] = "http://127.0.0.1:" + Port },
                 User = user, Zone = zone, Output = Output });
             Player.Start();
             return Player;

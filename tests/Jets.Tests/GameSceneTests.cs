@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using JetsBackend;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
@@ -15,32 +12,13 @@ namespace Jets.Tests
     /// </summary>
     public class GameSceneTests : IDisposable
     {
-        readonly string dir = Path.Combine(Path.GetTempPath(), "jets-game-" + Guid.NewGuid().ToString("N"));
-        readonly StringWriter output = new StringWriter();
-        readonly BackendServer server;
-        readonly string url;
+        readonly GameRun run = new GameRun();
         Player player;
         string streetContent = "";
 
-        public GameSceneTests()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            url = "http://127.0.0.1:" + port;
-            server = new BackendServer(port, Path.Combine(dir, "backend"), GlobalGameplaySettings.GetXML);
-            server.Start();
-        }
-
         public void Dispose()
         {
-            if (player != null)
-            {
-                player.Dispose();
-            }
-            server.Dispose();
-            Directory.Delete(dir, true);
+            run.Dispose();
         }
 
         // A chunk of 40 units along z, an intro chunk when a mission is given; content adds children.
@@ -91,21 +69,20 @@ namespace Jets.Tests
             string scene = "[{\"name\": \"Main Camera\", \"tag\": \"MainCamera\", \"components\": [{\"type\": \"Camera\"}]}, "
                 + "{\"name\": \"ChunkCollections\", \"children\": [{\"name\": \"Street\", \"components\": [{\"type\": \"ResourceChunkCollectionInfo\", \"fields\": {\"type\": \"street\"}}], \"children\": [" + chunks + "]}]}"
                 + (objects.Length > 0 ? ", " + string.Join(", ", objects) : "") + "]";
-            Directory.CreateDirectory(Path.Combine(dir, "scenes"));
-            File.WriteAllText(Path.Combine(dir, "scenes", "AmsterdamScene.scene"), scene);
+            Directory.CreateDirectory(Path.Combine(run.Dir, "scenes"));
+            File.WriteAllText(Path.Combine(run.Dir, "scenes", "AmsterdamScene.scene"), scene);
         }
 
         Player StartPlayer()
         {
-            player = new Player(new PlayerOptions { DataPath = Path.Combine(dir, "data"), ScenesPath = Path.Combine(dir, "scenes"), Hosts = { ["jetsbe.example"] = url }, Output = output });
-            player.Start();
+            player = run.Start();
             return player;
         }
 
         JetsGameState GameState()
         {
             JetsGameState game = GameplayAccesPoint.Instance.jetsGameState;
-            Assert.True(game != null, output.ToString());
+            Assert.True(game != null, run.Output.ToString());
             return game;
         }
 
@@ -157,7 +134,7 @@ namespace Jets.Tests
             Assert.Equal(AirplaneState.flyingNormal, game.playerController.currentState);
             float z = game.playerController.playerTransform.position.z;
             player.Execute("wait 1");
-            Assert.True(game.playerController.playerTransform.position.z > z + 5, output.ToString());
+            Assert.True(game.playerController.playerTransform.position.z > z + 5, run.Output.ToString());
             Assert.Contains("r_UIRoot/HUDGuiState/r_PauseButton", player.Execute("screen"));
         }
 
@@ -177,7 +154,7 @@ namespace Jets.Tests
             WaitForGameplay(game);
             player.Execute("wait 2");
             Assert.Equal(AirplaneState.flyingNormal, game.playerController.currentState);
-            Assert.True(!output.ToString().Contains("[Exception]"), output.ToString());
+            Assert.True(!run.Output.ToString().Contains("[Exception]"), run.Output.ToString());
         }
 
         [Fact]
@@ -223,7 +200,7 @@ namespace Jets.Tests
             JetsGameState game = Play(MissionType.hitAndRun_Pigeon);
             WaitForGameplay(game);
             player.Execute("wait 10");
-            Assert.True(GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore > 0, output.ToString());
+            Assert.True(GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.missionCurrentScore > 0, run.Output.ToString());
         }
 
         [Fact]
@@ -279,7 +256,7 @@ namespace Jets.Tests
             player.Execute("click r_PowerupButtonContainer");
             Assert.True(GameObject.Find("r_VacuumVisual(Clone)").activeSelf);
             player.Execute("wait 8");
-            Assert.True(GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.stampsCollected > 0, output.ToString());
+            Assert.True(GameplayAccesPoint.Instance.gameSessionDataController.playerGameSession.stampsCollected > 0, run.Output.ToString());
         }
 
         [Fact]
@@ -482,7 +459,7 @@ namespace Jets.Tests
             player.Execute("wait 3");
             string screen = player.Execute("screen");
             Assert.Contains("r_BtnMainMenu", screen);
-            string saved = File.ReadAllText(Path.Combine(dir, "backend", "backend.json"));
+            string saved = File.ReadAllText(Path.Combine(run.Dir, "backend", "backend.json"));
             var sessions = (Newtonsoft.Json.Linq.JArray)Newtonsoft.Json.Linq.JObject.Parse(saved)["Users"][0]["Sessions"];
             Assert.Single(sessions);
             Assert.NotEqual(0, (int)sessions[0]["GhostId"]);
@@ -551,7 +528,7 @@ namespace Jets.Tests
             player.Execute("wait 6");
             Assert.Contains("r_UIRoot/MainMenuState", player.Execute("screen"));
             Assert.Null(GameplayAccesPoint.Instance.jetsGameState);
-            Assert.True(!output.ToString().Contains("[Exception]"), output.ToString());
+            Assert.True(!run.Output.ToString().Contains("[Exception]"), run.Output.ToString());
         }
     }
 }
