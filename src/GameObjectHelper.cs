@@ -31,8 +31,7 @@ public static class GameObjectHelper
 
     public static T FindChildComponentByName<T>(GameObject root, string name) where T : Component
     {
-        GameObject child = FindChildByName(root, name);
-        return child != null ? child.GetComponent<T>() : null;
+        return UGuiHelper.GetComponentInChild<T>(root, name);
     }
 
     /// <summary>
