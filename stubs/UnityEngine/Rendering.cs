@@ -1,5 +1,6 @@
 // Stand-in for Unity's rendering, audio and immediate-mode GUI (the engine is not available here): cameras, renderers,
-// materials, textures, meshes, lights, particles, audio sources and GUI keep their state and draw or play nothing.
+// materials, textures, meshes, lights, particles and audio sources keep their state and draw or play nothing; the immediate-mode
+// GUI keeps what its last pass drew as text.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -240,15 +241,86 @@ namespace UnityEngine
         public float distortionLevel { get; set; }
     }
 
-    // Immediate-mode GUI: OnGUI is never called, so nothing is drawn and no button is pressed.
+    // Immediate-mode GUI: the engine calls OnGUI once a frame as its repaint pass (EngineHost.RunFrame). What a pass draws as
+    // text is kept for the player; a button the player pressed answers true, and a text field the player typed into answers
+    // that text, in the next pass. Nothing is laid out or rendered.
     public class GUI
     {
+        internal class Drawn
+        {
+            public string kind, text;
+        }
+
+        internal static List<Drawn> LastPass = new List<Drawn>();
+        private static List<Drawn> pass;
+        private static string pressed, typedOver, typed;
+
         public static int depth { get; set; }
         public static GUISkin skin { get; } = new GUISkin();
         public static void Box(Rect position, Texture image) { }
-        public static void Box(Rect position, string text) { }
+        public static void Box(Rect position, string text) { Draw("Box", text); }
         public static void Label(Rect position, Texture image, GUIStyle style) { }
-        public static void Label(Rect position, string text) { }
+        public static void Label(Rect position, string text) { Draw("Label", text); }
+
+        internal static void BeginPass()
+        {
+            pass = new List<Drawn>();
+            Event.current = new Event { type = EventType.Repaint };
+        }
+
+        internal static void EndPass()
+        {
+            LastPass = pass;
+            pass = null;
+            Event.current = null;
+            pressed = typedOver = typed = null;
+        }
+
+        internal static void Reset()
+        {
+            LastPass = new List<Drawn>();
+            pressed = typedOver = typed = null;
+        }
+
+        // The player's press or typing, answered in the next pass; false when the last pass drew no such control.
+        internal static bool Press(string label)
+        {
+            if (!LastPass.Exists(d => d.kind == "Button" && d.text == label))
+                return false;
+            pressed = label;
+            return true;
+        }
+
+        internal static bool Type(string shown, string text)
+        {
+            if (!LastPass.Exists(d => d.kind == "TextField" && d.text == shown))
+                return false;
+            typedOver = shown;
+            typed = text;
+            return true;
+        }
+
+        internal static bool Draw(string kind, string text)
+        {
+            if (pass == null)
+                return false;
+            pass.Add(new Drawn { kind = kind, text = text });
+            if (kind != "Button" || text != pressed)
+                return false;
+            pressed = null;
+            return true;
+        }
+
+        internal static string Edit(string text)
+        {
+            if (pass != null && text == typedOver)
+            {
+                text = typed;
+                typedOver = typed = null;
+            }
+            Draw("TextField", text);
+            return text;
+        }
     }
 
     public class GUILayout
@@ -259,9 +331,9 @@ namespace UnityEngine
         public static void EndHorizontal() { }
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void EndVertical() { }
-        public static void Box(string text, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
+        public static void Box(string text, params GUILayoutOption[] options) { GUI.Draw("Box", text); }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Draw("Button", text); }
+        public static string TextField(string text, params GUILayoutOption[] options) { return GUI.Edit(text); }
         public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
         public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
     }
@@ -297,7 +369,7 @@ namespace UnityEngine
 
     public class Event
     {
-        public static Event current { get { return null; } }
+        public static Event current { get; internal set; }
         public EventType type { get; set; }
     }
 }

@@ -98,13 +98,13 @@ namespace UnityPlayer
                     RunFrames((int)Math.Round(Number(args[0]) * 30f));
                     break;
                 case "click":
-                    Use<Button>(rest, "Button", b => b.onClick.Invoke());
+                    Use<Button>(rest, "Button", b => b.onClick.Invoke(), () => GUI.Press(rest));
                     break;
                 case "toggle":
-                    Use<Toggle>(rest, "Toggle", t => t.isOn = !t.isOn);
+                    Use<Toggle>(rest, "Toggle", t => t.isOn = !t.isOn, () => false);
                     break;
                 case "type":
-                    Use<InputField>(args[0], "InputField", f => f.text = rest.Substring(args[0].Length).Trim());
+                    Use<InputField>(args[0], "InputField", f => f.text = rest.Substring(args[0].Length).Trim(), () => GUI.Type(args[0], rest.Substring(args[0].Length).Trim()));
                     break;
                 case "key":
                     KeyCode code;
@@ -154,8 +154,9 @@ namespace UnityPlayer
             RunFrames(1);
         }
 
-        // The first object on screen of that name (or path end) whose control can be used; else says why none can.
-        private void Use<T>(string name, string what, Action<T> act) where T : Selectable
+        // The first object on screen of that name (or path end) whose control can be used; with none of that name, the control
+        // the last GUI pass drew, used in the next frame's pass and its outcome drawn in the one after; else says why none can.
+        private void Use<T>(string name, string what, Action<T> act, Func<bool> drawn) where T : Selectable
         {
             List<GameObject> shown = Shown(true);
             GameObject first = null, cover = null;
@@ -175,7 +176,9 @@ namespace UnityPlayer
                     return;
                 }
             }
-            if (first == null)
+            if (first == null && drawn())
+                RunFrames(2);
+            else if (first == null)
                 output.WriteLine("Nothing on screen named " + name);
             else if (cover != null)
                 output.WriteLine(name + " is under " + PathOf(cover));
@@ -284,7 +287,7 @@ namespace UnityPlayer
             return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
         }
 
-        // What a person would see: each UI object with its text, toggle state and usable buttons.
+        // What a person would see: each UI object with its text, toggle state and usable buttons, then what the last GUI pass drew.
         private void Screen()
         {
             int lines = 0;
@@ -304,6 +307,11 @@ namespace UnityPlayer
                 if (parts.Count == 0)
                     continue;
                 output.WriteLine(PathOf(go) + " " + string.Join(" ", parts));
+                lines++;
+            }
+            foreach (GUI.Drawn drawn in GUI.LastPass)
+            {
+                output.WriteLine("\"" + drawn.text.Replace("\n", "\\n") + "\"" + (drawn.kind == "Button" ? " [Button]" : drawn.kind == "TextField" ? " [TextField]" : ""));
                 lines++;
             }
             if (lines == 0)

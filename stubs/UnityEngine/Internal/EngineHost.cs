@@ -65,13 +65,14 @@ namespace UnityEngine
             Time.Reset();
             Random.InitState(0);
             Input.Reset();
+            GUI.Reset();
             Screen.SetResolution(1280, 720, true);
             Resources.Reset();
             PlayerPrefs.Reset();
             Application.loadedLevelName = "";
         }
 
-        // One frame of 1/30 s: later-frame work, Start, physics, Update, coroutines, Invoke, LateUpdate, Destroy, end of frame.
+        // One frame of 1/30 s: later-frame work, Start, physics, Update, coroutines, Invoke, LateUpdate, Destroy, OnGUI, end of frame.
         internal static void RunFrame()
         {
             Time.Advance();
@@ -95,6 +96,11 @@ namespace UnityEngine
                     DestroyNow(d.Key);
                 }
             }
+            GUI.BeginPass();
+            foreach (MonoBehaviour b in Behaviours.ToArray())
+                if (b.started && b.live && !b.destroyed && b.go.activeInHierarchy)
+                    Send(b, "OnGUI", null, false);
+            GUI.EndPass();
             ResumeCoroutines(true);
             RunActions(ref endOfFrame);
         }
