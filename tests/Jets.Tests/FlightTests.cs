@@ -72,9 +72,13 @@ namespace Jets.Tests
         public void CheckInRewardInsideTheFlightsZoneIsCreditedAndClaimingItCancelsTheFlightsNotification()
         {
             BookFlight(2);
+            Relaunch();
+            int scheduled = Assert.Single(Pending()).id;
+            run.Run("click r_BtnRemind", "wait 1");
             Relaunch("Tuinkant");
-            Assert.Single(Pending());
-            run.Run("click r_BtnRemind", "wait 1", "tap 640 360", "wait 8");
+            Assert.Equal(scheduled, Assert.Single(Pending()).id);
+            // The third launch opens the rate prompt over the menu.
+            run.Run("click r_BtnRemindLater", "wait 8");
             string screen = run.Screen();
             Assert.Contains("FlightRewardGuiState/r_TxtReward \"20 wings\"", screen);
             Assert.Contains("r_MainTopContainer/r_TxtDiamonds \"30\"", screen);

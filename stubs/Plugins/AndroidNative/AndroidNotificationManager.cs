@@ -1,14 +1,31 @@
-// Stands in for Stan's Assets Android Native local notifications: keeps what is scheduled and cancelled, never fires one.
+// Stands in for Stan's Assets Android Native local notifications: keeps what is scheduled and cancelled in PlayerPrefs, as
+// the plug-in keeps its pending ones for the app to read back, so a later launch finds them; never fires one.
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
+using UnityEngine;
 
+[JsonObject(MemberSerialization.OptIn)]
 public class AndroidNotificationManager : SA_Singleton<AndroidNotificationManager>
 {
+    const string PrefsKey = "AndroidNotificationManager";
+
     // Raised with the id of the notification the app was opened from; here the app never is.
     public Action<int> OnNotificationIdLoaded;
 
-    readonly List<LocalNotificationTemplate> pending = new List<LocalNotificationTemplate>();
-    internal readonly List<LocalNotificationTemplate> cancelled = new List<LocalNotificationTemplate>();
+    [JsonProperty] readonly List<LocalNotificationTemplate> pending = new List<LocalNotificationTemplate>();
+    [JsonProperty] internal readonly List<LocalNotificationTemplate> cancelled = new List<LocalNotificationTemplate>();
+
+    // What an earlier launch scheduled and cancelled.
+    void Awake()
+    {
+        JsonConvert.PopulateObject(PlayerPrefs.GetString(PrefsKey, "{}"), this);
+    }
+
+    void Keep()
+    {
+        PlayerPrefs.SetString(PrefsKey, JsonConvert.SerializeObject(this));
+    }
 
     public void LocadAppLaunchNotificationId()
     {
@@ -23,6 +40,7 @@ public class AndroidNotificationManager : SA_Singleton<AndroidNotificationManage
     public int ScheduleLocalNotification(AndroidNotificationBuilder builder)
     {
         pending.Add(new LocalNotificationTemplate(builder));
+        Keep();
         return builder.Id;
     }
 
@@ -30,12 +48,14 @@ public class AndroidNotificationManager : SA_Singleton<AndroidNotificationManage
     {
         cancelled.AddRange(pending.FindAll(item => item.id == id));
         pending.RemoveAll(item => item.id == id);
+        Keep();
     }
 
     public void CancelAllLocalNotifications()
     {
         cancelled.AddRange(pending);
         pending.Clear();
+        Keep();
     }
 
     // Clears the fired ones; none ever fire here.
@@ -44,6 +64,7 @@ public class AndroidNotificationManager : SA_Singleton<AndroidNotificationManage
     }
 }
 
+[JsonObject(MemberSerialization.Fields)]
 public class AndroidNotificationBuilder
 {
     internal readonly int Id;
@@ -84,6 +105,7 @@ public class AndroidNotificationBuilder
     }
 }
 
+[JsonObject(MemberSerialization.Fields)]
 public class LocalNotificationTemplate
 {
     public readonly int id;
