@@ -28,6 +28,15 @@ namespace Jets.Tests
             Assert.DoesNotContain("[Exception]", run.Output.ToString());
         }
 
+        // The player's clock runs 30 frames a second: below the 40 fps minimum but not the 30, so effects are stripped.
+        [Fact]
+        public void FrameRateMeasuredOnTheLoginScreenStripsEffectsFromTheMainMenu()
+        {
+            run.StartAtMainMenu();
+            Assert.Equal(PerformanceManager.PerformanceState.stripFX, PerformanceManager.currentState);
+            Assert.False(PerformanceManager.CheckLowDetailRequired());
+        }
+
         // With the server down, start-up waits out its 5 s for the settings before the login screen offers offline play.
         [Fact]
         public void WithTheServerDownPlayOfflineAfterStartUpsTimeoutStaysInTheMainMenu()
