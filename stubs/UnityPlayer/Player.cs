@@ -104,7 +104,8 @@ namespace UnityPlayer
                     Use<Toggle>(rest, "Toggle", t => t.isOn = !t.isOn, () => false);
                     break;
                 case "type":
-                    Use<InputField>(args[0], "InputField", f => f.text = rest.Substring(args[0].Length).Trim(), () => GUI.Type(args[0], rest.Substring(args[0].Length).Trim()));
+                    string text = rest.Substring(args[0].Length).Trim();
+                    Use<InputField>(args[0], "InputField", f => f.text = text, () => GUI.Type(args[0], text));
                     break;
                 case "key":
                     KeyCode code;

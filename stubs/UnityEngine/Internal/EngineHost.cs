@@ -80,14 +80,10 @@ namespace UnityEngine
             RunActions(ref nextFrame);
             RunStarts();
             PhysicsWorld.Step();
-            foreach (MonoBehaviour b in Behaviours.ToArray())
-                if (b.started && b.live && !b.destroyed && b.go.activeInHierarchy)
-                    Send(b, "Update", null, false);
+            SendToStarted("Update");
             ResumeCoroutines(false);
             RunInvokes();
-            foreach (MonoBehaviour b in Behaviours.ToArray())
-                if (b.started && b.live && !b.destroyed && b.go.activeInHierarchy)
-                    Send(b, "LateUpdate", null, false);
+            SendToStarted("LateUpdate");
             foreach (KeyValuePair<Object, float> d in destroys.ToArray())
             {
                 if (d.Value <= Time.time)
@@ -97,12 +93,18 @@ namespace UnityEngine
                 }
             }
             GUI.BeginPass();
-            foreach (MonoBehaviour b in Behaviours.ToArray())
-                if (b.started && b.live && !b.destroyed && b.go.activeInHierarchy)
-                    Send(b, "OnGUI", null, false);
+            SendToStarted("OnGUI");
             GUI.EndPass();
             ResumeCoroutines(true);
             RunActions(ref endOfFrame);
+        }
+
+        // A frame's message to every started, enabled script of an active object.
+        private static void SendToStarted(string name)
+        {
+            foreach (MonoBehaviour b in Behaviours.ToArray())
+                if (b.started && b.live && !b.destroyed && b.go.activeInHierarchy)
+                    Send(b, name, null, false);
         }
 
         // UnitySendMessage may come from another thread.
