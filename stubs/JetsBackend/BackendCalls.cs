@@ -261,7 +261,7 @@ namespace JetsBackend
             JArray travels = new JArray();
             foreach (TravelRecord travel in data.Travels)
             {
-                if (travel.UserId == user.Id)
+                if (travel.UserId == user.Id && !travel.CheckinClaimed)
                     travels.Add(Travel(travel));
             }
             return travels;

@@ -86,6 +86,13 @@ namespace Jets.Tests
             run.Run("click r_BtnClaim", "wait 1");
             Assert.Contains("UnlockOverlayGuiState/r_TxtAmount \"+20\"", run.Screen());
             Assert.Empty(Pending());
+
+            // A later launch in the zone, given the time the third one took, offers the claimed reward no more.
+            Relaunch("Tuinkant");
+            run.Run("wait 12");
+            screen = run.Screen();
+            Assert.DoesNotContain("FlightRewardGuiState", screen);
+            Assert.Contains("r_MainTopContainer/r_TxtDiamonds \"30\"", screen);
         }
 
         [Fact]
