@@ -16,9 +16,9 @@ public class AcceleroControlScheme:BaseControlScheme {
 		float x = Input.acceleration.x; // x sideways
 		float y = Input.acceleration.z; // z downwards
 
-        if( y < -0.6f )
+        if( y < -0.8f )
             y = -1;
-        else if( y > -0.8f )
+        else if( y > -0.6f )
             y = 1;
 
 		// x is weighted 4× against y. The result scales with frame time and tweakableValue.
