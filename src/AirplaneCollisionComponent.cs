@@ -38,7 +38,7 @@ public class AirplaneCollisionComponent : MonoBehaviour
 			Debug.DrawRay(_Contact.point, _Contact.normal * 2.0f, Color.red, 1.0f);
 		}
 		// Average of all contact normals, used for the bounce test and the bounce direction.
-		_AverageNormal /= (float)collision.contacts.Length;
+		_AverageNormal = (_AverageNormal / (float)collision.contacts.Length).normalized;
 
 		Vector3 forwardVec = airplaneMesh.forward;
 		// The heading is flattened to the horizontal plane. A head-on hit then measures 0 degrees
