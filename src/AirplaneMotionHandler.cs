@@ -350,7 +350,7 @@ public partial class AirplaneMotionHandler
         {
             // Only force boosts reach this. The ceiling in world units is unitSize * MaxY, e.g. 2
             // * 3 = 6.
-            steerDirection.y = (airplaneMoveToTarget.y + (unitSize * steerDirection.y)) - (unitSize * maxClampY);
+            steerDirection.y = ((unitSize * maxClampY) - airplaneMoveToTarget.y) / unitSize;
         }
 
         // clamp movement values
