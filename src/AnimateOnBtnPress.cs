@@ -52,6 +52,14 @@ public class AnimateOnBtnPress : DelayedCallback
         myRect = this.gameObject.GetComponent<RectTransform>();
     }
 
+    void OnDisable()
+    {
+        if (isBusy)
+        {
+            isBusy = aniScriptBusy = false;
+        }
+    }
+
     void StartFeedbackAnimation()
     {
         if (aniScriptBusy || isBusy || !enabled)
