@@ -43,6 +43,8 @@ public class AnimationController : MonoBehaviour
 
     AnimationData currentIdleAnimation;
 
+    Dictionary<AnimationClip, WrapMode> originalWrapModes = new Dictionary<AnimationClip, WrapMode> ();
+
     public void SetIdle(string animationClipName)
     {
         // Re-selecting the current idle returns early, so its crossfade does not restart.
@@ -86,13 +88,26 @@ public class AnimationController : MonoBehaviour
 
         if (duration > 0)
         {
-            // The loop mode is set on the clip itself, so it stays in effect for later plays of
-            // the same clip.
-            animation[animationKey].clip.wrapMode = WrapMode.Loop;
+            // The loop mode is set on the clip itself; a later play of the same clip without a
+            // duration restores the clip's previous mode.
+            var clip = animation[animationKey].clip;
+            if (!originalWrapModes.ContainsKey(clip))
+            {
+                originalWrapModes[clip] = clip.wrapMode;
+            }
+            clip.wrapMode = WrapMode.Loop;
+            timeTillNextSpecialIdleAnimation = duration + interval + Random.Range (-randomIntervalOffset, randomIntervalOffset);
             StartCoroutine(StopCurrentAnimationAfterDuration(duration));
         }
         else
         {
+            var clip = animation[animationKey].clip;
+            WrapMode originalWrapMode;
+            if (originalWrapModes.TryGetValue(clip, out originalWrapMode))
+            {
+                clip.wrapMode = originalWrapMode;
+            }
+
             if (currentIdleAnimation != null)
             {
                 animation.CrossFadeQueued(currentIdleAnimation.Clip.name);
