@@ -66,6 +66,7 @@ public class AudioClipData : AudioContainer
         {
             // Apply on self
             component = source.gameObject.GetComponent(filter);
+            filters[filter] = values;
         }
 
         // try to grab or add
@@ -105,7 +106,7 @@ public class AudioClipData : AudioContainer
                 return false;
             }
 
-            UnityEngine.Object.Destroy(source.gameObject.GetComponent(filter));
+            UnityEngine.Object.DestroyImmediate(source.gameObject.GetComponent(filter));
             filters.Remove(filter);
             return true;
         }
