@@ -171,7 +171,8 @@ public class BaseGameOverGuiState : GuiState
 			this.startupWings = this.dataManager.inventoryController.diamonds;
 
 			// Hidden again only by a successful save callback.
-			this.loader.SetActive(true);
+			if(this.loader != null)
+				this.loader.SetActive(true);
 			this.dataManager.SaveSessionDataToDatabase(OnSavegameComplete);
 		}
 	}
@@ -245,7 +246,8 @@ public class BaseGameOverGuiState : GuiState
 		this.waitingForUserdata = false;
 		this.wingsRewarded = unlockedWings;
 
-		this.loader.SetActive(false);
+		if(this.loader != null)
+			this.loader.SetActive(false);
 	}
 
 	protected void HideUnnessaryScoreIcons(GameObject parent, MissionType missionType)
