@@ -92,16 +92,16 @@ public override void Init(SpawnpointLocation.Type type, object customParam)
 		}
 		if (_Notify)
 		{
-			// NotifyProximity runs only while no notification instance exists, so a successful
-			// start is not repeated every frame.
-			if (notificationInstance == null)
+			// NotifyProximity runs only while no notification instance exists and no notification
+			// has started, so a start is not repeated every frame.
+			if (notificationInstance == null && enterRangeTimeStamp == -1.0f)
 			{
 				NotifyProximity();
 			}
 		}
 		else
 		{
-			if (notificationInstance != null)
+			if (notificationInstance != null || enterRangeTimeStamp != -1.0f)
 			{
 				NotifyEndOfProximity();
 			}
