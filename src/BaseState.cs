@@ -232,9 +232,9 @@ public class BaseState : MonoBehaviour, IState, IStateAware, ITransitionAware, I
             int i = Children.Count;
             while (--i > -1)
             {
-                // This destroys the state component, not its GameObject. Unity defers the
+                // This destroys the state's GameObject along with its hierarchy. Unity defers the
                 // destruction to the end of the frame.
-                Destroy(Children[i]);
+                Destroy(Children[i].gameObject);
                 Children[i] = null;
                 Children.RemoveAt(i); //Remove purely cause of naming conventions readability
             }

@@ -38,6 +38,14 @@ namespace Jets.Tests
         }
 
         [Fact]
+        public void LeavingTheMainMenuRemovesItsChildScreens()
+        {
+            run.StartAtMainMenu();
+            run.Run("click r_BtnMail", "wait 2", "click r_BtnBack", "wait 2", "click r_BtnCarouselLeft", "wait 3");
+            Assert.Null(GameObject.Find("MainMenuMessagesChildState"));
+        }
+
+        [Fact]
         public void ServerUnreachableWhenTheMessagesOpenOffersARetryThatLoadsThem()
         {
             run.StartAtMainMenu();
