@@ -22,18 +22,17 @@ public static class CoroutineHelper {
     /// Save coroutine with try-catch clause.
     /// </summary>
     public static IEnumerator RunSaveCoroutine(IEnumerator enumerator) {
-        // This is kept across steps, so a step yielding anything other than a YieldInstruction
-        // repeats the last one seen, or null before any.
-        YieldInstruction returnValue = null;
+        // This holds the value of the current step only, or null when the step threw.
+        object returnValue = null;
 
         while (true) {
             // Only MoveNext is guarded, so an exception is logged and the loop carries on to the
             // next step.
             try {
+                returnValue = null;
                 if (!enumerator.MoveNext())
                     break;
-                if (enumerator.Current is YieldInstruction)
-                    returnValue = (YieldInstruction)enumerator.Current;
+                returnValue = enumerator.Current;
             } catch (Exception e) {
                 Jets.LogError("Exception caught when executing delegate '" + enumerator.GetType() + "', Message=" + e.Message + e.StackTrace);
             }
@@ -79,13 +78,13 @@ public static class CoroutineHelper {
                 yield break;
             }
             IEnumerator enumerator = (del as IEnumDelegate)();
-            YieldInstruction returnValue = null;
+            object returnValue = null;
             while (true) {
                 try {
+                    returnValue = null;
                     if (!enumerator.MoveNext())
                         break;
-                    if (enumerator.Current is YieldInstruction)
-                        returnValue = (YieldInstruction)enumerator.Current;
+                    returnValue = enumerator.Current;
                 } catch (Exception e) {
                     Jets.LogError(e.Message + e.StackTrace);
                 }
