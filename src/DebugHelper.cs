@@ -310,7 +310,7 @@ public static partial class DebugHelper
         // On Mathf.Max: Uniform scaling.
         float radius = Mathf.Max(scale.x, scale.y, scale.z) * collider.radius;
 
-        return new Bounds(position, new Vector3(radius, radius, radius));
+        return new Bounds(position, new Vector3(radius * 2f, radius * 2f, radius * 2f));
     }
 
     /* BOUNDS HELPERS */
