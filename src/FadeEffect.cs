@@ -87,10 +87,14 @@ public class FadeEffect : MonoBehaviour
 
 	public void StartFade(Color newScreenOverlayColor, float fadeDuration)
 	{
-        // A zero or negative duration sets the colour at once and leaves the target and delta
-        // unchanged.
+        // A zero or negative duration sets the colour and the target at once, with no per-second
+        // change.
         if (fadeDuration <= 0)
+		{
+			m_TargetScreenOverlayColor = newScreenOverlayColor;
+			m_DeltaColor = new Color(0.0f, 0.0f, 0.0f, 0.0f);
 			SetScreenOverlayColor(newScreenOverlayColor);
+		}
 		else
 		{
 			m_TargetScreenOverlayColor = newScreenOverlayColor;
