@@ -33,6 +33,7 @@ public class FeedbackPopup : BasePopup
 		FeedbackPopup popup = (FeedbackPopup)GetPopupById(popupIndentifier);
 		if (popup != null)
 		{
+			popup.forceCloseDelegate = forceCloseDelegate;
 			popup.ShowFeedbackPopup(showInfo);
 		}
 
