@@ -113,7 +113,7 @@ public class ForceTriggerSpawnpoint : BaseCustomSpawnpoint, IJetsToolbarVisualiz
 
         if (forceDirection == "RightToLeft" && key.Contains("Sideways"))
         {
-            rot = Quaternion.Euler(new Vector3(rot.x, rot.y, 180));
+            rot = Quaternion.Euler(new Vector3(rot.eulerAngles.x, rot.eulerAngles.y, 180));
         }
 
         // If fetching fails, a warning is logged and myObject stays null.
@@ -194,6 +194,8 @@ public class ForceTriggerSpawnpoint : BaseCustomSpawnpoint, IJetsToolbarVisualiz
         Quaternion objRot = Quaternion.Euler(WorldSpawnHelper.SnapToDegrees(transform.eulerAngles, 90));
 
         DebugHelper.DrawSphere(objPos, objRot, 0.5f, positivityColor, true, gameObject, 2.0f);
+
+        HandlePositionHandle(objPos, objRot, positivityColor);
 
 	}
 
