@@ -290,6 +290,7 @@ public class GameSetupGuiState : GuiState{
 
 	private void InitUnlockedNextMission() {
 		Jets.Log("InitUnlockedNextMission: " + this.StateData);
+		userUnlockedNewMission = MissionType.undefined;
 		if (StateData != null && StateData is GameSetupChoices)
 		{
 			userUnlockedNewMission = (StateData as GameSetupChoices).userUnlockedNewMission;
