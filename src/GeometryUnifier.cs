@@ -65,9 +65,9 @@ public static class GeometryUnifier
 					Mesh mesh = meshFilter.mesh != null ? meshFilter.mesh : meshFilter.sharedMesh;
 					if(meshFilter == null) continue;
 
-					// The vertices, normals and tangents are baked into world space.
+					// The vertices, normals and tangents are baked into the space of UnifiedGeometry.
 					// MultiplyVector applies rotation and scale but not translation.
-					Matrix4x4 transMtrx = t.localToWorldMatrix;
+					Matrix4x4 transMtrx = unitfiedGO_TF.worldToLocalMatrix * t.localToWorldMatrix;
 					
 					Vector3[] vertices = mesh.vertices;
 					Vector3[] normals = mesh.normals;
@@ -75,13 +75,18 @@ public static class GeometryUnifier
 
 					int vCount = mesh.vertexCount;
 					Vector3[] newVertices = new Vector3[vCount]; //Vertices are copied from original mesh here, so as to not modify original
-					Vector3[] newNormals = new Vector3[vCount];
-					Vector4[] newTangents = new Vector4[vCount];
+					Vector3[] newNormals = new Vector3[normals.Length];
+					Vector4[] newTangents = new Vector4[tangents.Length];
 					while(vCount-- > 0)
 					{
 						newVertices[vCount] = transMtrx.MultiplyPoint(vertices[vCount]);
-						newNormals[vCount] = transMtrx.MultiplyVector(normals[vCount]);
-						newTangents[vCount] = transMtrx.MultiplyVector(tangents[vCount]);
+						if(normals.Length > 0) newNormals[vCount] = transMtrx.MultiplyVector(normals[vCount]);
+						if(tangents.Length > 0)
+						{
+							Vector4 tan = transMtrx.MultiplyVector(tangents[vCount]);
+							tan.w = tangents[vCount].w;
+							newTangents[vCount] = tan;
+						}
 					}
 
 					Mesh newMesh = new Mesh();

@@ -30,6 +30,8 @@ namespace UnityEngine
             }
         }
 
+        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
+
         public Vector3 position
         {
             get { return parentValue == null ? localPosition : parentValue.localToWorldMatrix.MultiplyPoint(localPositionValue); }
