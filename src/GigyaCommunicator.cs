@@ -145,20 +145,22 @@ public class GigyaCommunicator : BaseManager
 		// The offline and already-logged-in cases answer at once and queue nothing.
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION, null, GigyaLoginPlatform.None);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION, null, GigyaLoginPlatform.None);
 			return;
 		}
 		
 		if(IsLoggedIn)
 		{
-			callback(true, STATUS_OK, User, LoginPlatform);
+			if(callback != null)
+				callback(true, STATUS_OK, User, LoginPlatform);
 			return;
 		}
 
 		// AddToCallbackList returns false only when it opened a new Login entry, so the native
 		// auto-login runs once. AutoLogin and Login share the Login type, so whichever comes
 		// second only waits on the first one's result.
-		if(!AddToCallbackList(GigyaCallType.Login, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.Login, callback, GetOriginHashCode(callback)))
 			bindingClass._gigyaAutoLogin();
 	}
 
@@ -179,20 +181,22 @@ public class GigyaCommunicator : BaseManager
 		
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION, null, GigyaLoginPlatform.None);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION, null, GigyaLoginPlatform.None);
 			return;
 		}
 		
 		if(IsLoggedIn)
 		{
-			callback(true, STATUS_OK, User, LoginPlatform);
+			if(callback != null)
+				callback(true, STATUS_OK, User, LoginPlatform);
 			return;
 		}
 
 		// Set before queuing so a focus change while the provider dialog is open freezes time. It
 		// is set even when this request only joins a pending login.
 		IsAttemptingToLogin = true;
-		if(!AddToCallbackList(GigyaCallType.Login, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.Login, callback, GetOriginHashCode(callback)))
 			bindingClass._gigyaLogin(loginProviders, loginTitle);
 	}
 	
@@ -208,19 +212,16 @@ public class GigyaCommunicator : BaseManager
 			return;
 		}
 		
-		// Without a callback nothing happens, not even the native logout. Unlike the other
-		// requests there is no connectivity check.
-		if(callback != null)
+		// Unlike the other requests there is no connectivity check.
+		if(!IsLoggedIn)
 		{
-			if(!IsLoggedIn)
-			{
-				//Not properly initialized with AutoLogin/Login
+			//Not properly initialized with AutoLogin/Login
+			if(callback != null)
 				callback(false, NOT_LOGGED_IN);
-				return;
-			}
-			if(!AddToCallbackList(GigyaCallType.Logout, callback, callback.Target.GetHashCode()))
-				bindingClass._gigyaLogout();
+			return;
 		}
+		if(!AddToCallbackList(GigyaCallType.Logout, callback, GetOriginHashCode(callback)))
+			bindingClass._gigyaLogout();
 	}
 	
 	
@@ -238,13 +239,15 @@ public class GigyaCommunicator : BaseManager
 		
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION, null);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION, null);
 			return;
 		}
 		
 		if(!IsLoggedIn)
 		{
-			callback(false, NOT_LOGGED_IN, null);
+			if(callback != null)
+				callback(false, NOT_LOGGED_IN, null);
 			return;
 		}
 		
@@ -252,11 +255,12 @@ public class GigyaCommunicator : BaseManager
 		// memory without asking the server.
 		if(Friends != null)
 		{
-			callback(true, STATUS_OK, Friends);
+			if(callback != null)
+				callback(true, STATUS_OK, Friends);
 			return;
 		}
 		
-		if(!AddToCallbackList(GigyaCallType.GetFriends, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.GetFriends, callback, GetOriginHashCode(callback)))
 			bindingClass._gigyaGetFriends();
 	}
 	
@@ -277,18 +281,20 @@ public class GigyaCommunicator : BaseManager
 		
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION, null);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION, null);
 			return;
 		}
 		
 		if(!IsLoggedIn)
 		{
-			callback(false, NOT_LOGGED_IN, null);
+			if(callback != null)
+				callback(false, NOT_LOGGED_IN, null);
 			return;
 		}
 		
 		// High scores are never cached; each completed request asks the server again.
-		if(!AddToCallbackList(GigyaCallType.GetHighScore, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.GetHighScore, callback, GetOriginHashCode(callback)))
 			bindingClass._gigyaGetHighscores(numberOfEntries, numberOfFriends, includeSelf);
 	}
 	
@@ -310,17 +316,19 @@ public class GigyaCommunicator : BaseManager
 		
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION);
 			return;
 		}
 		
 		if(!IsLoggedIn)
 		{
-			callback(false, NOT_LOGGED_IN);
+			if(callback != null)
+				callback(false, NOT_LOGGED_IN);
 			return;
 		}
 		
-		if(!AddToCallbackList(GigyaCallType.Save, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.Save, callback, GetOriginHashCode(callback)))
 			bindingClass._gigyaSave(oid, dataType, fieldName, saveData);
 	}
 	
@@ -341,17 +349,19 @@ public class GigyaCommunicator : BaseManager
 		
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION, string.Empty);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION, string.Empty);
 			return;
 		}
 		
 		if(!IsLoggedIn)
 		{
-			callback(false, NOT_LOGGED_IN, string.Empty);
+			if(callback != null)
+				callback(false, NOT_LOGGED_IN, string.Empty);
 			return;
 		}
 		
-		if(!AddToCallbackList(GigyaCallType.Load, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.Load, callback, GetOriginHashCode(callback)))
 			bindingClass._gigyaLoad(oid, dataType, fieldName);
 	}
 	
@@ -370,17 +380,19 @@ public class GigyaCommunicator : BaseManager
 		
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION);
 			return;
 		}
 		
 		if(!IsLoggedIn)
 		{
-			callback(false, NOT_LOGGED_IN);
+			if(callback != null)
+				callback(false, NOT_LOGGED_IN);
 			return;
 		}
 		
-		if(!AddToCallbackList(GigyaCallType.SetOptIn, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.SetOptIn, callback, GetOriginHashCode(callback)))
 			bindingClass._gigyaSetOptIn(optInEnabled);
 	}
 	
@@ -419,17 +431,19 @@ public class GigyaCommunicator : BaseManager
 		
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION);
 			return;
 		}
 		
 		if(!IsLoggedIn)
 		{
-			callback(false, NOT_LOGGED_IN);
+			if(callback != null)
+				callback(false, NOT_LOGGED_IN);
 			return;
 		}
 		
-		if(!AddToCallbackList(GigyaCallType.NotifyAction, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.NotifyAction, callback, GetOriginHashCode(callback)))
 			bindingClass._gigyaNotifyAction(actionName);
 	}
 	
@@ -456,17 +470,19 @@ public class GigyaCommunicator : BaseManager
 		
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION);
 			return;
 		}
 		
 		if(!IsLoggedIn)
 		{
-			callback(false, NOT_LOGGED_IN);
+			if(callback != null)
+				callback(false, NOT_LOGGED_IN);
 			return;
 		}
 		
-		if(!AddToCallbackList(GigyaCallType.MakeWallPost, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.MakeWallPost, callback, GetOriginHashCode(callback)))
 			bindingClass._gigyaWallPost(title, description, userMessage, subtitle, linkback, actionLink, mediaSrc, mediaHref, mediaType);
 	}
 	
@@ -487,17 +503,19 @@ public class GigyaCommunicator : BaseManager
 		
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION);
 			return;
 		}
 		
 		if(!IsLoggedIn)
 		{
-			callback(false, NOT_LOGGED_IN);
+			if(callback != null)
+				callback(false, NOT_LOGGED_IN);
 			return;
 		}
 		
-		if(!AddToCallbackList(GigyaCallType.FacebookGameRequest, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.FacebookGameRequest, callback, GetOriginHashCode(callback)))
 			bindingClass._facebookGameRequest(message, receiverId, objectId);
 	}
 	
@@ -518,20 +536,22 @@ public class GigyaCommunicator : BaseManager
 		
 		if(!InternetConnectivityChecker.InternetReachable)
 		{
-			callback(false, NO_INTERNET_CONNECTION);
+			if(callback != null)
+				callback(false, NO_INTERNET_CONNECTION);
 			return;
 		}
 		
 		if(!IsLoggedIn)
 		{
-			callback(false, NOT_LOGGED_IN);
+			if(callback != null)
+				callback(false, NOT_LOGGED_IN);
 			return;
 		}
 		
 		// Invites are queued under FacebookGameRequest. An invite made while a request is pending,
 		// or the reverse, only adds its callback and sends nothing. Both finish through
 		// OnFacebookRequestSuccess/Failed.
-		if(!AddToCallbackList(GigyaCallType.FacebookGameRequest, callback, callback.Target.GetHashCode()))
+		if(!AddToCallbackList(GigyaCallType.FacebookGameRequest, callback, GetOriginHashCode(callback)))
 			bindingClass._facebookGameInvite(message,title, objectId);
 	}
 
@@ -724,6 +744,13 @@ public class GigyaCommunicator : BaseManager
 		}
 		return false;
 	}
+
+	private int GetOriginHashCode(System.Delegate callback)
+	{
+		if(callback == null || callback.Target == null)
+			return 0;
+		return callback.Target.GetHashCode();
+	}
 	/// <summary>
 	/// Each Failed handler removes the entry before firing TIME_OUT. A reply that arrives
 	/// afterwards finds no entry, logs an error and fires nothing.
@@ -849,7 +876,7 @@ public class GigyaCommunicator : BaseManager
 		
 		List<GigyaScoringUser> tempScores = new List<GigyaScoringUser>();
 
-		if(data.Contains("friends"))
+		if(data.Contains("users"))
 		{
 			foreach(Hashtable usr in (ArrayList)data["users"])
 			{
@@ -959,7 +986,10 @@ public class GigyaCommunicator : BaseManager
 		}
 		
 		// Invitable friends are appended to the cached list and delivered through the pending
-		// GetFriends entry. Without such an entry an error is logged and nothing fires.
+		// GetFriends entry. Without such an entry an error is logged and nothing fires. Without a
+		// cached list (before GetFriends succeeded, or after logout) the reply is dropped.
+		if(Friends == null)
+			return;
 		Friends.AddRange(tempFriends);
 		FireFriendsCallbacks(GigyaCallType.GetFriends, true, STATUS_OK, Friends);
 	}

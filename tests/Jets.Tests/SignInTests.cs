@@ -120,5 +120,21 @@ namespace Jets.Tests
                 Assert.False(gigya.IsLoggedIn);
             }
         }
+
+        [Fact]
+        public void LogoutWithoutACallbackSignsOut()
+        {
+            // Going offline logs out this way.
+            using (Player player = Start("alice"))
+            {
+                GigyaCommunicator gigya = Communicator();
+                gigya.Login("facebook", "Choose", OnUser);
+                player.RunFrames(2);
+                gigya.Logout(null);
+                player.RunFrames(2);
+                Assert.False(gigya.IsLoggedIn);
+                Assert.Null(gigya.User);
+            }
+        }
     }
 }
