@@ -19,7 +19,7 @@ public class GigyaObject
 	/// </summary>
 	public T GetCallback<T>(int idx)
 	{
-		if(callBacks.Count < idx)
+		if(callBacks.Count <= idx)
 			return default(T);
 		
 		return (T)callBacks[idx].callBack;
