@@ -169,7 +169,7 @@ public class HUDGuiState : GuiState {
 		powerUpCounterContainer = GameObject.Find("r_PowerupCounterContainer");
 
 		// Without an active power-up, the button starts hidden.
-		if (playerController.powerUpHandler.activePowerUp == null) {
+		if (powerupContainer != null && playerController.powerUpHandler.activePowerUp == null) {
 			powerupContainer.SetActive(false);
 		}
 
@@ -215,9 +215,9 @@ public class HUDGuiState : GuiState {
 		}
 
 		// The timer is shown only for survival missions.
-		if (sessionController.playerGameSession.missionType == MissionType.survival) {
+		if (timerContainer != null && sessionController.playerGameSession.missionType == MissionType.survival) {
 			timerContainer.SetActive(true);
-		} else {
+		} else if (timerContainer != null) {
 			timerContainer.SetActive(false);
 		}
 	}
@@ -270,7 +270,7 @@ public class HUDGuiState : GuiState {
 		var powerUpSprite = Resources.Load(imagePath,typeof(Sprite));
 		
 		if (powerUpSprite != null) {
-			powerupIcon.sprite = (Sprite)powerUpSprite;
+			if (powerupIcon != null) { powerupIcon.sprite = (Sprite)powerUpSprite; }
 			
 		} else {
 			Jets.LogWarning("The sprite you where loading returned null!");
