@@ -44,9 +44,13 @@ public class HighscoreController
 
     void OnGetAllHighscores(BackendManager.ResponseType responseType, object responseData, Action onLoadCallback)
     {
-        // On failure the callback is never called and earlier scores stay.
+        // On failure the callback still runs and earlier scores stay.
         if (responseType != BackendManager.ResponseType.Success)
         {
+            if (onLoadCallback != null)
+            {
+                onLoadCallback();
+            }
             return;
         }
 
