@@ -154,6 +154,7 @@ public abstract class HitAndRunMissionHandler : BaseMissionHandler
 		case ActorState.hitPositive:
 			HandleActorState_HitPositive(globalGameTime, deltaGameTime);
 			break;
+		case ActorState.hitNegative:
 		case ActorState.miss:
 			HandleActorState_Miss(globalGameTime, deltaGameTime);
 			break;
@@ -405,7 +406,11 @@ public abstract class HitAndRunMissionHandler : BaseMissionHandler
 		// A target more than 100 units away is swapped for the nearest one ahead of the plane.
 		if (num > 100f)
 		{
-			moveToTarget = GetClosestAvailableTargetPos(playerAirplane.transform.position);
+			HitAndRunTarget closerTarget = GetClosestAvailableTargetPos(playerAirplane.transform.position);
+			if (closerTarget != null)
+			{
+				moveToTarget = closerTarget;
+			}
 		}
 		// The fly-down does not start until the plane is within actorSpawnRadius of the target, so
 		// the actor waits unseen until then.
