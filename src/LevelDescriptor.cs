@@ -30,6 +30,7 @@ public class LevelDescriptor : ExtendedMonoBehaviour
     /// </summary>
     Dictionary<PropClassification, GameObject[]> indexedSpecialProps = new Dictionary<PropClassification, GameObject[]>(); // cache queried props
     Dictionary<string, GameObject[]> indexedPickups = new Dictionary<string, GameObject[]>(); // cache queried pickups
+    Dictionary<string, GameObject> hiddenParents = new Dictionary<string, GameObject>(); // roots deactivated by a collect
 
     /// <summary>
     /// Returns the scene instance, a hidden one when isHidden is set, or a newly created one,
@@ -187,6 +188,8 @@ public class LevelDescriptor : ExtendedMonoBehaviour
     GameObject[] CollectSceneObjects<T>(string parentName, bool skippChunkChildren) where T : MonoBehaviour
     {
         GameObject parentGo = GameObject.Find(parentName);
+        if (parentGo == null)
+            hiddenParents.TryGetValue(parentName, out parentGo);
         
         if (parentGo == null)
         {
@@ -194,7 +197,7 @@ public class LevelDescriptor : ExtendedMonoBehaviour
             return new GameObject[0];
         }
 
-        T[] mbChildren = parentGo.GetComponentsInChildren<T>();
+        T[] mbChildren = parentGo.GetComponentsInChildren<T>(!parentGo.activeInHierarchy);
         List<GameObject> className = new List<GameObject>();
 
         int len = mbChildren.Length;
@@ -212,7 +215,10 @@ public class LevelDescriptor : ExtendedMonoBehaviour
 
         // remove from scene
         if (hideGameObjectsOnInit)
+        {
             parentGo.SetActive(false);
+            hiddenParents[parentName] = parentGo;
+        }
 
         return className.ToArray();
     }
