@@ -38,6 +38,7 @@ public class LinearPath
 	
 		distances = new float[pCount];
 		totalDistance = 0;
+		oldGetPointOnPathIStart = 0;
 		
 		distances[0] = 0;
 		for (int i = 1; i < pCount; ++i)
@@ -166,7 +167,7 @@ public class LinearPath
 		
 		if (pathIsClosed) {
 			if (curvePosition < 0)
-				curvePosition = 1-(curvePosition-Mathf.Ceil(curvePosition));
+				curvePosition = 1+(curvePosition-Mathf.Ceil(curvePosition));
 			else if(curvePosition > 1)
 				curvePosition -= Mathf.Floor(curvePosition);
 		}
