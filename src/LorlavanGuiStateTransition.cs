@@ -58,6 +58,7 @@ public class LorlavanGuiStateTransition : MonoBehaviour, ITransitionAware {
         if ( isBusy ) {
             // isBusy is static, so only one transition runs at a time across all instances, and a
             // call made during another transition is dropped.
+            Destroy(gameObject);
             return;
         }
 
