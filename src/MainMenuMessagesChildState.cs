@@ -87,8 +87,8 @@ public partial class MainMenuMessagesChildState : GuiState, IMainMenuChild
 	}
 
 	/// <summary>
-	/// The loader appears only if the request is still pending after the opening delay. Only an Ok
-	/// array response in OnMessagesReceived clears waitForLoading, so until one arrives this
+	/// The loader appears only if the request is still pending after the opening delay. Any response
+	/// in OnMessagesReceived clears waitForLoading; until then this
 	/// coroutine polls every frame.
 	/// </summary>
 	private IEnumerator AnimateShow()
@@ -111,7 +111,7 @@ public partial class MainMenuMessagesChildState : GuiState, IMainMenuChild
 		this.loader.gameObject.SetActive(false);
 		// Items are built only after loading ends, so this reads the list that OnMessagesReceived
 		// has just replaced.
-		if (this.sourceMessageItem != null)
+		if (this.sourceMessageItem != null && this.messages != null)
 		{
 			Jets.Log(string.Concat("ShowMessages: ", this.messages.Count));
 			foreach (MainMenuMessagesChildState.Message message in this.messages)
@@ -283,15 +283,17 @@ public partial class MainMenuMessagesChildState : GuiState, IMainMenuChild
 
 	private void OnMessagesReceived(BackendManager.ResponseType responseType, object responseData)
 	{
-		// Failed requests leave waitForLoading set and the previous list in place.
+		// Failed requests clear waitForLoading and leave the previous list in place.
 		if (responseType != BackendManager.ResponseType.Ok)
 		{
+			this.waitForLoading = false;
 			return;
 		}
 		Jets.Log(string.Concat(new object[] { "OnMessagesReceived: ", responseType.ToString(), "\n", responseData }));
 		if (!(responseData is JArray))
 		{
 			Jets.LogError("OnMessagesReceived error: Not an array!");
+			this.waitForLoading = false;
 			return;
 		}
 		// Destroy the old item objects before the list reference is replaced; otherwise they stay
