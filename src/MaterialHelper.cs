@@ -177,10 +177,12 @@ public static class MaterialHelper
 			shader = Shader.Find(shaderName);
 		}
 		
-		foreach (Material material in GetAllMaterials(gameObject)) {
-			if ( shader != null)
-				material.shader = shader;
-			material.color = color;
+		foreach (Renderer renderer in GetAllRenderers(gameObject.transform)) {
+			foreach (Material material in renderer.materials) {
+				if ( shader != null)
+					material.shader = shader;
+				material.color = color;
+			}
 		}
 	}
 	
@@ -189,7 +191,7 @@ public static class MaterialHelper
 		up.Normalize();
 		Vector3 right = Vector3.right;
 		// right must be perpendicular to the axis. It is the zero angle for u.
-		if (up != Vector3.up){
+		if (up != Vector3.up && up != Vector3.down){
 			right = Vector3.Cross(up, Vector3.up);
 		}
 		
