@@ -243,6 +243,7 @@ public class MissionRelatedUIHandler
         if (iconSprite != null) 
         {
             parent.missionIcon.sprite = iconSprite;
+            parent.missionIcon.enabled = true;
         } 
         else 
         {
