@@ -60,12 +60,15 @@ public class ObjectPool
             foreach (var item in resourceGOTable)
             {
                 int cnt = preloadItems;
+                List<GameObject> preloaded = new List<GameObject>();
                 // This runs exactly preloadItems times per resource, creating each instance
                 // inactive and storing it.
                 while (--cnt > -1)
                 {
-                    Store(FetchByKey(item.Value.name, setActive: false));
+                    preloaded.Add(FetchByKey(item.Value.name, setActive: false));
                 }
+                foreach (GameObject pgo in preloaded)
+                    Store(pgo);
             }
         }
     }
