@@ -196,7 +196,7 @@ public class PanelTransition : TransitionType<PanelTransitionArgs>
             Destroy(screenshotHolder.gameObject);
         }
 
-        if (panelArgs.HideAtAnimationFinish)
+        if (panelArgs != null && panelArgs.HideAtAnimationFinish)
         {
             Destroy(panelGameObject);
         }
