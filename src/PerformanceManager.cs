@@ -164,7 +164,7 @@ public class PerformanceManager: MonoBehaviour, IStateAware, IGuiStateAware
 
 		for(int i = 1, l = possibleResolutions.Length; i < l; i++)
 		{
-			if(refRes <= possibleResolutions[i])
+			if(refRes <= possibleResolutions[i] && refRes > possibleResolutions[i - 1])
 			{
 				int newRes = possibleResolutions[i - 1];
 				int prevWidth = Screen.width;
