@@ -185,6 +185,7 @@ public class PlayerController : BaseController, IGameTimeListener
         {
             if (afterStateSwitch)
             {
+                afterStateSwitch = false;
                 SwitchState(this.nextState, this.nextMaxTime);
             }
             return;
