@@ -127,6 +127,7 @@ public class PopupObject : MonoBehaviour
         {
             Jets.LogError("Could not find content prefab '" + contentPrefabPath + "' in 'Prefabs/Popups/Contents/', destroying myself...");
             Destroy(gameObject, 2f);
+            return null;
         }
 
         Transform newPopup = Instantiate(prefab) as Transform;
@@ -342,6 +343,7 @@ public class PopupObject : MonoBehaviour
             if (!trans)
             {
                 Jets.LogError("PopupTemplate '" + gameObject.name + "' does not implement '" + BtnContainer + "r_1Button/r_ButtonCenter'");
+                return;
             }
 
             SetButton(trans, buttons[0]);
@@ -355,6 +357,7 @@ public class PopupObject : MonoBehaviour
             if (!transL)
             {
                 Jets.LogError("PopupTemplate '" + gameObject.name + "' does not implement '" + BtnContainer + "r_2Buttons/r_ButtonLeft'");
+                return;
             }
 
             SetButton(transL, buttons[0]);
@@ -364,6 +367,7 @@ public class PopupObject : MonoBehaviour
             if (!transR)
             {
                 Jets.LogError("PopupTemplate '" + gameObject.name + "' does not implement '" + BtnContainer + "r_2Buttons/r_ButtonRight'");
+                return;
             }
 
             SetButton(transR, buttons[1]);
