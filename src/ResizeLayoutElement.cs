@@ -110,6 +110,7 @@ public class ResizeLayoutElement : MonoBehaviour
 
             DOTween.To((val) => { this.AnimationUpdate(val); }, startHeight, targetHeight, animationDuration)
                 .SetEase(animationEase)
+                .SetTarget(this.gameObject)
                 .OnComplete(AnimationComplete);
 
             this.animating = true;
@@ -149,10 +150,10 @@ public class ResizeLayoutElement : MonoBehaviour
         // Should it scroll up
         if (expanded == false && parentRect != null && scrollUp)
         {
-            // The expression reduces to startingScrollPos + value; e.g. a start of 40 and a height
-            // of 150 give 190. The parent's x is reset to 0.
+            // The expression reduces to startingScrollPos + (value - collapsedHeight); e.g. a start of 40,
+            // a collapsed height of 100 and a height of 150 give 90. The parent's x is reset to 0.
             parentRect.anchoredPosition = new Vector2(0,
-                startingScrollPos + (expandedHeight - collapsedHeight) * (value / (expandedHeight - collapsedHeight)));
+                startingScrollPos + (expandedHeight - collapsedHeight) * ((value - collapsedHeight) / (expandedHeight - collapsedHeight)));
         }
     }
 

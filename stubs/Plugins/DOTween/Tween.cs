@@ -1,4 +1,4 @@
-// Stands in for DOTween's Tween and Tweener, and the settings chained on them (SetEase, SetDelay, OnComplete).
+// Stands in for DOTween's Tween and Tweener, and the settings chained on them (SetEase, SetDelay, SetTarget, OnComplete).
 using System;
 using UnityEngine;
 
@@ -8,7 +8,7 @@ namespace DG.Tweening
     {
         const float Overshoot = 1.70158f;
 
-        internal readonly object target;
+        internal object target;
         internal bool killed;
         internal bool complete;
         internal Ease ease = Ease.OutQuad;
@@ -117,6 +117,12 @@ namespace DG.Tweening
         public static T SetEase<T>(this T tween, AnimationCurve animCurve) where T : Tween
         {
             tween.curve = animCurve;
+            return tween;
+        }
+
+        public static T SetTarget<T>(this T tween, object target) where T : Tween
+        {
+            tween.target = target;
             return tween;
         }
 
