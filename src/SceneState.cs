@@ -244,7 +244,7 @@ public class SceneState : BaseState
         {
             string sceneName = sceneState.MySceneName;
 
-            BaseController resouce = (BaseController)Resources.Load(ControllerPrefabPath + sceneName + "/" + typeof(T).Name, typeof(BaseState));
+            BaseController resouce = (BaseController)Resources.Load(ControllerPrefabPath + sceneName + "/" + typeof(T).Name, typeof(BaseController));
             if (resouce == null)
             {
                 resouce = (BaseController)Resources.Load("GameFlow/States/Shared/" + typeof(T).Name, typeof(BaseController));
