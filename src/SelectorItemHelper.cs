@@ -263,6 +263,7 @@ public class SelectorItemHelper {
         }
 
         var offers = userdataManager.inventoryController.buyablePowerups;
+        if (offers == null) return null;
 
         PowerUpTypes powerupType = (PowerUpTypes)Enum.Parse(typeof(PowerUpTypes), selectedType);
         var selectedId = (int)powerupType;
