@@ -168,7 +168,9 @@ public class StampsMagnetPowerUp : BasePowerUp {
       // Uses real time, so game speed and pause do not affect it. Growing takes 1/1.5 ≈ 0.67 s and
       // shrinking takes 1 s. Vector3.Lerp clamps values past 1.
       float percentage = (Time.realtimeSinceStartup - lerpTimeStamp) * scaleSpeed;
-      magnetVisual.localScale = Vector3.Lerp(startScale, targetScale, percentage);
+      if (magnetVisual != null) {
+         magnetVisual.localScale = Vector3.Lerp(startScale, targetScale, percentage);
+      }
       
       if (percentage >= 1.0f) {
          if (scaleDown) {
