@@ -74,8 +74,8 @@ public class SwipeControlScheme:BaseControlScheme
             // Offset from the press point in hundreds of pixels, negated below so movement follows
             // the drag. Dragging 150 px right gives x -1.5, which becomes +1.5 movement. A
             // difference above 200 px is capped at 2.
-            float x = Mathf.Min(mouseStart.x - Input.mousePosition.x, circleSize) / 100f;
-            float y = Mathf.Min(mouseStart.y - Input.mousePosition.y, circleSize) / 100f;
+            float x = Mathf.Clamp(mouseStart.x - Input.mousePosition.x, -circleSize, circleSize) / 100f;
+            float y = Mathf.Clamp(mouseStart.y - Input.mousePosition.y, -circleSize, circleSize) / 100f;
 
             Vector3 acceleration = new Vector3(-x, -y, 0) *deltaTime;
             attraction = acceleration * this.tweakableValue;
