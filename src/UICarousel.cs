@@ -596,7 +596,7 @@ public class UICarousel : MonoBehaviour
     {
       return;     
     }
-    this.carouselData.Sort((a, b) => a.identityPos.x.CompareTo(b.identityPos.x));
+    this.carouselData.Sort((a, b) => a.container.anchoredPosition.x.CompareTo(b.container.anchoredPosition.x));
     
     // Sibling order becomes list order, with the first item backmost.
     int count = this.carouselData.Count;
