@@ -259,15 +259,17 @@ public partial class UIExperienceBar : MonoBehaviour {
             // A full bar takes two seconds, so going from 0.25 to 0.75 takes 1 second.
             float duration = (newXP - oldXP) * 2f;
 
-            // Before the final level the bar fills from the old fraction to full, counted against
-            // oldXP.max. On the final level it fills from empty up to currentXP.XP.
+            // Before the final level the bar fills to full, counted against oldXP.max, from the old
+            // fraction on the first pass and from empty after that. On the final level it fills
+            // from empty up to currentXP.XP.
             if(addedLevels > 0) {
                 if(animatingLevel != currentData.currentXP.Level) {
-                    oldXP = (float) currentData.oldXP.XP / (float) currentData.oldXP.max;
+                    var startXP = queueCount == 0 ? currentData.oldXP.XP : 0;
+                    oldXP = (float) startXP / (float) currentData.oldXP.max;
                     newXP = 1;
                     maxXPLimit = currentData.oldXP.max;
                     duration = (newXP - oldXP) * 2f;
-                    DOTween.To(AnimateXPInfo, currentData.oldXP.XP, currentData.oldXP.max, duration);
+                    DOTween.To(AnimateXPInfo, startXP, currentData.oldXP.max, duration);
                 } else {
                     oldXP = 0;
                     maxXPLimit = currentData.currentXP.max;
