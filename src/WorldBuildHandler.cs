@@ -516,7 +516,7 @@ public class WorldBuildHandler : BaseWorldHandler
 			Bounds bounds;
 			var workTransform = FetchFromPropArray(list, point, baseRandom, SpawnpointLocation.Type.propsStationary, out bounds);
 			
-			if (worldEventController != null) {
+			if (worldEventController != null && workTransform != null) {
 				worldEventController.NotifyWorldEvent(WorldEventType.worldObjectEnabled, workTransform.gameObject, WorldEventObjectType.prop);
 			}
 			
