@@ -92,7 +92,7 @@ public class WorldEventMissionHandler : BaseMissionHandler
                     // Measured from the blob's first target, not the last one added. With the
                     // first target at z 100, a target at 125 joins and one at 131 starts a new
                     // blob.
-                    if (zPos < currentSlicePos.z + blobRange)
+                    if (zPos < currentSlicePos.z + blobRange && comboBlobs.Contains(currentBlob))
                     {
                         currentBlob.missionObject.Add((sender as GameObject).transform);
                         // zPos holds the farthest target, so the blob counts as passed only after
