@@ -446,7 +446,7 @@ public class WorldSpawnHelper
             }
         }
 
-        Jets.Log("RemoveRedundentComponents: Removed " + removeCount + " components @ " + pooledChunks.Length + " resources.");
+        Jets.Log("RemoveRedundentComponents: Removed " + removeCount + " components @ " + (pooledChunks != null ? pooledChunks.Length : 0) + " resources.");
     }
 
     public static void RemoveLODGroups(ObjectPool objectPool, GeomtryLODGroup maxLodGroup) {
@@ -771,7 +771,7 @@ public class WorldSpawnHelper
                 continue;
 
             if(info.pos.z > comutedSpawnPos) {
-                float newDist = comutedSpawnPos - info.pos.z;
+                float newDist = info.pos.z - comutedSpawnPos;
                 if(newDist < currentDist) {
                     currentDist = newDist;
                     wantedSpawnLocation = info;
