@@ -58,11 +58,11 @@ public class TopDownControlScheme:BaseControlScheme
         {
             // Uses the same drag mapping as SwipeControlScheme. A 150 px drag to the right gives
             // +1.5 on x before deltaTime.
-            float x = Mathf.Min(mouseStart.x - Input.mousePosition.x, circleSize) / 100f;
-            float y = Mathf.Min(mouseStart.y - Input.mousePosition.y, circleSize) / 100f;
+            float x = Mathf.Clamp(mouseStart.x - Input.mousePosition.x, -circleSize, circleSize) / 100f;
+            float y = Mathf.Clamp(mouseStart.y - Input.mousePosition.y, -circleSize, circleSize) / 100f;
             float z = 0;
             if(usingZ)
-                z =Mathf.Min(mouseStart.y - Input.mousePosition.y, circleSize) / 100f;
+                z =Mathf.Clamp(mouseStart.y - Input.mousePosition.y, -circleSize, circleSize) / 100f;
 
             Vector3 acceleration = new Vector3(-x, -y, z) * deltaTime;
             attraction = acceleration * this.tweakableValue;
