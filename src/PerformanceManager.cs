@@ -158,7 +158,7 @@ public class PerformanceManager: MonoBehaviour, IStateAware, IGuiStateAware
 
 		// Sorts ascending in place, so the inspector order does not matter. Height 1080 with the
 		// defaults first reaches 1280, so it becomes 1024 with width 1920/1080*1024 ≈ 1820. Sizes
-		// above the largest entry are left unchanged.
+		// above the largest entry, and at or below the smallest, are left unchanged.
 		System.Array.Sort(possibleResolutions, (int a, int b) => { return a.CompareTo(b); });
 		int refRes = applyVertical ? Screen.height : Screen.width;
 
