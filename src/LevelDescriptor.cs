@@ -198,7 +198,7 @@ public class LevelDescriptor : ExtendedMonoBehaviour
         }
 
         T[] mbChildren = parentGo.GetComponentsInChildren<T>(!parentGo.activeInHierarchy);
-        List<GameObject> className = new List<GameObject>();
+        List<GameObject> sceneObjects = new List<GameObject>();
 
         int len = mbChildren.Length;
         for (int i = 0; i < len; ++i)
@@ -210,7 +210,7 @@ public class LevelDescriptor : ExtendedMonoBehaviour
                 continue;
             }
 
-            className.Add(mbChildren[i].gameObject);
+            sceneObjects.Add(mbChildren[i].gameObject);
         }
 
         // remove from scene
@@ -220,7 +220,7 @@ public class LevelDescriptor : ExtendedMonoBehaviour
             hiddenParents[parentName] = parentGo;
         }
 
-        return className.ToArray();
+        return sceneObjects.ToArray();
     }
 
     void CollectMiscObjects()
