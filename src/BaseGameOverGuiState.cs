@@ -170,7 +170,7 @@ public class BaseGameOverGuiState : GuiState
 			this.startupStamps = this.dataManager.inventoryController.stamps;
 			this.startupWings = this.dataManager.inventoryController.diamonds;
 
-			// Hidden again only by a successful save callback.
+			// Hidden again by the save callback.
 			if(this.loader != null)
 				this.loader.SetActive(true);
 			this.dataManager.SaveSessionDataToDatabase(OnSavegameComplete);
@@ -233,21 +233,22 @@ public class BaseGameOverGuiState : GuiState
 	}
 
 	/// <summary>
-	/// On failure nothing is cleared: the loader stays up and waitingForUserdata stays true, so
-	/// AnimateBottomContainer keeps waiting.
+	/// Either way the loader is hidden and AnimateBottomContainer stops waiting; only a successful
+	/// save hands on the rewarded wings.
 	/// </summary>
 	protected virtual void OnSavegameComplete(bool succesfull, int challengerId, int[] unlockedWings, string errorMessage)
 	{
+		this.waitingForUserdata = false;
+
+		if(this.loader != null)
+			this.loader.SetActive(false);
+
 		if(!succesfull)
 		{
 			return;
 		}
 
-		this.waitingForUserdata = false;
 		this.wingsRewarded = unlockedWings;
-
-		if(this.loader != null)
-			this.loader.SetActive(false);
 	}
 
 	protected void HideUnnessaryScoreIcons(GameObject parent, MissionType missionType)

@@ -170,11 +170,11 @@ public class GameOverSendMessageGuiState : BaseGameOverGuiState
 
 	protected override void OnSavegameComplete(bool succesfull, int challengerId, int[] unlockedWings, string errorMessage)
 	{
-		// Failed saves are ignored entirely. A challengerId of -1 keeps the previous
+		// A failed save only ends the wait. A challengerId of -1 keeps the previous
 		// lastChallengeId.
+		base.OnSavegameComplete(succesfull, challengerId, unlockedWings, errorMessage);
 		if (succesfull)
 		{
-			base.OnSavegameComplete(succesfull, challengerId, unlockedWings, errorMessage);
 			if (challengerId != -1)
 			{
 				lastChallengeId = challengerId;

@@ -464,6 +464,22 @@ namespace Jets.Tests
             Assert.Single(sessions);
             Assert.NotEqual(0, (int)sessions[0]["GhostId"]);
         }
+
+        [Fact]
+        public void GameOverWhoseSaveTheServerRefusesStillOffersItsButtons()
+        {
+            WriteLevel(Box("Wall", "Default", false, 0, 1, 25));
+            JetsGameState game = Play(MissionType.collectStamps);
+            WaitForGameplay(game);
+            // The server starts again without its data, so it no longer knows the guest.
+            run.Server.Dispose();
+            Directory.Delete(Path.Combine(run.Dir, "backend"), true);
+            run.StartServer();
+            player.Execute("wait 4");
+            player.Execute("click r_BtnDecline");
+            player.Execute("wait 5");
+            Assert.Equal("", player.Execute("click r_BtnMainMenu"));
+        }
     
         // The whole path from the start: guest, main menu, game set-up, Play, the game, pause, back to the main menu.
         [Fact]
