@@ -68,12 +68,15 @@ public class GigyaCommunicator : BaseManager
 	}
 
 	/// <summary>
-	/// A focus change either way freezes time during a login attempt. Only OnLoginSuccess or
-	/// OnLoginFailed set timeScale back to 1.
+	/// Losing focus during a login attempt freezes time and regaining it unfreezes it, so the
+	/// login's time-out still runs. OnLoginSuccess and OnLoginFailed also set timeScale back to 1.
 	/// </summary>
 	private void OnApplicationFocus(bool focusStatus)
 	{
-		FreezeTime();
+		if(!focusStatus)
+			FreezeTime();
+		else if(IsAttemptingToLogin)
+			UnFreezeTime();
 	}
 
 	private void FreezeTime()
@@ -193,7 +196,7 @@ public class GigyaCommunicator : BaseManager
 			return;
 		}
 
-		// Set before queuing so a focus change while the provider dialog is open freezes time. It
+		// Set before queuing so losing focus while the provider dialog is open freezes time. It
 		// is set even when this request only joins a pending login.
 		IsAttemptingToLogin = true;
 		if(!AddToCallbackList(GigyaCallType.Login, callback, GetOriginHashCode(callback)))
