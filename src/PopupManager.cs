@@ -243,6 +243,11 @@ public class PopupManager : BaseManager
 
     void OnPopupDestroyed(PopupObject popupObject)
     {
+        // A popup that destroyed itself without Close, after a bad setup, is let go as Close would.
+        if (showingPopups.Contains(popupObject))
+        {
+            OnPopupCloseAndDestroy(popupObject);
+        }
     }
 
 	#endregion
