@@ -17,8 +17,8 @@ public class AudioGlobalChannel : AudioContainer
     }
 
     /// <summary>
-    /// Pushes the filter to every channel with force, replacing any channel's own version, and
-    /// always returns true.
+    /// Records the filter and pushes it to every channel with force, replacing any channel's own
+    /// version, and always returns true.
     /// </summary>
     public override bool ApplyFilter(Type filter, Dictionary<string, float> values, bool force = false)
     {
@@ -33,6 +33,7 @@ public class AudioGlobalChannel : AudioContainer
             channelItem.Value.ApplyFilter(filter, values, true);
         }
 
+        filters[filter] = values;
         return true;
     }
 

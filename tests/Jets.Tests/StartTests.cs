@@ -78,5 +78,18 @@ namespace Jets.Tests
             Assert.Contains("r_ToggleSFX [Toggle on]", screen);
             Assert.DoesNotContain("[Exception]", run.Output.ToString());
         }
+
+        [Fact]
+        public void LowPassPutOnTheWholeMixComesOffTheMusicAgain()
+        {
+            run.StartAtMainMenu();
+            AudioGlobalChannel mix = AudioManager.Instance.globalChannel;
+            mix.ApplyLowPassFilter(500f);
+            run.Run("wait 1");
+            Assert.NotNull(GameRun.Find<UnityEngine.AudioLowPassFilter>());
+            Assert.True(mix.RemoveFilter<UnityEngine.AudioLowPassFilter>());
+            run.Run("wait 1");
+            Assert.Null(GameRun.Find<UnityEngine.AudioLowPassFilter>());
+        }
     }
 }
