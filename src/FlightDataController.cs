@@ -114,13 +114,18 @@ public class FlightDataController
 
     /// <summary>
     /// The status text gets its first letter upper-cased to match the enum names. Enum.Parse throws
-    /// on a name the enum lacks.
+    /// on a name the enum lacks. The callback gets the trip's booking reward when the change claimed
+    /// it, else null, also on failure.
     /// </summary>
     void OnStatusChanged(BackendManager.ResponseType responseType, object responseData, FlightRewardDelegate responce)
     {
         if (responseType != BackendManager.ResponseType.Success || responseData == null)
         {
             Jets.LogError("OnStatusChanged ERROR : " + responseType + "\n" + responseData);
+            if (responce != null)
+            {
+                responce(null);
+            }
             return;
         }
 
@@ -154,8 +159,13 @@ public class FlightDataController
             ft.status = newStatus;
         }
 
+        FlightRewardData claimedReward = null;
         if (jObj["claimed_travel"] != null)
         {
+			if (ft != null)
+			{
+				claimedReward = ft.bookingReward;
+			}
 			JObject rewards = (JObject)jObj["claimed_travel"];
 			if (rewards["user"] !=null)
 			{
@@ -163,6 +173,11 @@ public class FlightDataController
 				userDataManager.inventoryController.ParseResponse(user);
 			}
 		}
+
+        if (responce != null)
+        {
+            responce(claimedReward);
+        }
     }
 
     void OnRewardClaimed(BackendManager.ResponseType responseType, object responseData)

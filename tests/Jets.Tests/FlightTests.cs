@@ -59,6 +59,17 @@ namespace Jets.Tests
         }
 
         [Fact]
+        public void NewFlightMarkedReadHandsItsClaimedBookingRewardToTheCallback()
+        {
+            BookFlight(30);
+            FlightDataController flights = GameRun.Find<UserDataManager>().flightController;
+            FlightRewardData claimed = null;
+            flights.LoadAndParseTravels(list => flights.SetFlightStatus(list[0].hash, "read", reward => claimed = reward));
+            run.Run("wait 1");
+            Assert.Equal(10, claimed.diamonds);
+        }
+
+        [Fact]
         public void NotificationsSwitchedOffInTheSettingsAreNotScheduled()
         {
             BookFlight(30);
