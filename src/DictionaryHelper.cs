@@ -12,9 +12,10 @@ public static class DictionaryHelper
 	{
 		int langColumn = -1;
 		
-		if (data["Lang column"] != null)
+		Newtonsoft.Json.Linq.JToken langToken = data.SelectToken("[0]['Lang column']");
+		if (langToken != null)
 		{
-			langColumn = (int)data["Lang column"];
+			langColumn = (int)langToken;
 		}
 		
 		if (langColumn == -1)
@@ -29,12 +30,12 @@ public static class DictionaryHelper
 		
 		for (int i = 0; i < data.Count; i++)
 		{
-			var key = data[0].ToString();
+			var key = data[i][0].ToString();
 			//First row is empty
 			if (string.IsNullOrEmpty(key))
 				continue;
 			
-			var text = data[langColumn].ToString();
+			var text = data[i][langColumn].ToString();
 
 			Jets.Log(key + " " + text);
 			

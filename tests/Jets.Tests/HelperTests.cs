@@ -94,5 +94,16 @@ namespace Jets.Tests
                 Assert.Equal(string.Empty, DictionaryHelper.GetText(dictionary, "Missing", false));
             }
         }
+
+        [Fact]
+        public void SpreadsheetRowsAreReadAsKeyAndLanguageColumn()
+        {
+            using (Start())
+            {
+                StringDataDictionary dictionary = DictionaryHelper.ParseGoogleSpreadsheetData(Newtonsoft.Json.Linq.JArray.Parse("[[\"\", \"English\"], [\"Hello\", \"Hello, pilot\"], [\"Play\", \"Play\"]]"));
+                Assert.Equal(2, dictionary.StringData.Children.Count);
+                Assert.Equal("Hello, pilot", DictionaryHelper.GetText(dictionary, "Hello"));
+            }
+        }
     }
 }
