@@ -74,7 +74,7 @@ public class TransitionType<T> : TransitionType where T : TransitionArgs
 
     /// <summary>
     /// Needs a scene object named r_TransitionQuad and TransitionCamera set before the call. The
-    /// quad starts fully transparent.
+    /// quad starts in Args.Color at the From alpha.
     /// </summary>
     public override void Initialize()
     {
@@ -86,8 +86,6 @@ public class TransitionType<T> : TransitionType where T : TransitionArgs
         meshRenderer.material.shader = Shader.Find(ShaderName);
         var color = Args.Color;
         color.a = Args.From;
-        color = new Color();
-        color.a = 0.0f;
         meshRenderer.material.color = color;
 
         AdjustQuad();
